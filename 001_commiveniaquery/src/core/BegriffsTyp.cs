@@ -1,0 +1,10 @@
+namespace com.mivenia.query.core
+{
+    public enum BegriffsTyp
+    {
+        Schlagwort,
+        Kategorie,
+        Ort,
+        Person
+    }
+}
