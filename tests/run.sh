@@ -1,0 +1,11 @@
+#!/bin/bash
+# Builds every part and runs all tests under mono.
+set -eo pipefail
+cd "$(dirname "$0")/.."
+dotnet build mivenia.sln -nologo -v q
+export MONO_IOMAP=all
+runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+xvfb-run -a mono "$runner" tests/bin/Debug/net48/mivenia.tests.dll | tee /tmp/mivenia-tests.log
+# the closing line in the plain form: N passed, N failed
+sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' /tmp/mivenia-tests.log |
+  awk '{ print "tests: " ($1 - $2 - $3 - $4) " passed, " ($2 + $3) " failed, " $4 " skipped" }'
