@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Xunit;
+
+// the tests share the console, the database and the registry
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace com.mivenia.tests
 {

@@ -3,6 +3,8 @@
 set -eo pipefail
 cd "$(dirname "$0")/.."
 dotnet build mivenia.sln -nologo -v q
+# the test database, apart from the one the programs use
+MIVENIA_DB_DIR=/tmp/mivenia-test-db MIVENIA_DB_PORT=3308 bash database/start.sh
 export MONO_IOMAP=all
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 xvfb-run -a mono "$runner" tests/bin/Debug/net48/mivenia.tests.dll | tee /tmp/mivenia-tests.log

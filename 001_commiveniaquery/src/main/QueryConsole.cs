@@ -351,7 +351,7 @@ namespace com.mivenia.query.main
                     if (_sqlAbfrage.ToUpper().Contains("XLOGASC") || _sqlAbfrage.ToUpper().Contains("XLOGDESC"))
                     {
                         ShowWarning(
-                            "Problem mit XLOGASC/XLOGFIRST: Es fehlt ein Leerzeichen zwischen der Angabe der zu berücksichtigenden Zeilen");
+                            "Problem mit XLOGASC/XLOGDESC: Es fehlt ein Leerzeichen zwischen der Angabe der zu berücksichtigenden Zeilen");
                         return false;
                     }
                 }
@@ -689,7 +689,7 @@ namespace com.mivenia.query.main
                         if (bezeichnung.Length > MaxZeichenfuerOrt)
                         {
                             ShowError("Der angegebene Ort " + bezeichnung +
-                                      " ist zu lang. Es dfürfen maxumal 64 Zeichen verwendet werden.");
+                                      " ist zu lang. Es dfürfen maxumal 29 Zeichen verwendet werden.");
                             fehler = true;
                         }
                     }

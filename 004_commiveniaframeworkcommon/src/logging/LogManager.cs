@@ -62,11 +62,13 @@ namespace com.mivenia.framework.common.logging
 
         /// <summary>
         /// Reads log4net.config beside the program; without one, logs infos and above to
-        /// &lt;program&gt;.log in the private log folder. Debug level turns tracing on.
+        /// &lt;program&gt;.log in the private log folder. Debug level turns tracing on. Only the
+        /// first call of a program reads them.
         /// </summary>
         public static void ReadLogSettings()
         {
             var repository = Hierarchy;
+            if (repository.Configured) return;
             var configFile = new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config"));
             if (configFile.Exists)
             {
@@ -80,6 +82,7 @@ namespace com.mivenia.framework.common.logging
                 {
                     File = GetPrivateLogfile(Process.GetCurrentProcess().ProcessName + ".log"),
                     AppendToFile = true,
+                    LockingModel = new FileAppender.MinimalLock(),
                     Layout = layout
                 };
                 appender.ActivateOptions();
