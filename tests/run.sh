@@ -7,7 +7,8 @@ dotnet build mivenia.sln -nologo -v q
 MIVENIA_DB_DIR=/tmp/mivenia-test-db MIVENIA_DB_PORT=3308 bash database/start.sh
 export MONO_IOMAP=all
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-xvfb-run -a mono "$runner" tests/bin/Debug/net48/mivenia.tests.dll | tee /tmp/mivenia-tests.log
+# a home of their own: registry, documents and logs of the tests stay apart from the user's
+HOME="$(mktemp -d)" xvfb-run -a mono "$runner" tests/bin/Debug/net48/mivenia.tests.dll | tee /tmp/mivenia-tests.log
 # the closing line in the plain form: N passed, N failed
 sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' /tmp/mivenia-tests.log |
   awk '{ print "tests: " ($1 - $2 - $3 - $4) " passed, " ($2 + $3) " failed, " $4 " skipped" }'

@@ -902,7 +902,7 @@ namespace com.mivenia.gfx.dialogs
           ////
           if (!string.IsNullOrEmpty(erstellungsdatum) && erstellungsdatum.Length >= 10)
           {
-            DateTime? dt = StringManipulation.UmwandelnZuDatum(erstellungsdatum);
+            DateTime? dt = StringTools.UmwandelnZuDatum(erstellungsdatum);
             if (dt.HasValue)
             {
               //Datum umformatieren

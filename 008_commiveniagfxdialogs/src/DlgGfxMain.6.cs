@@ -175,7 +175,7 @@ namespace com.mivenia.gfx.dialogs {
                                 // and the file's last write time is used instead. If the tag is
                                 // missing in this path, date and time stay empty with no file-date
                                 // fallback.
-                                DateTime? t = mivenia.framework.common.StringManipulation.UmwandelnZuDatum(strExifDatum);
+                                DateTime? t = mivenia.framework.common.StringTools.UmwandelnZuDatum(strExifDatum);
                                 if (t == null) {
                                     // Fallback. If we don't have a western format date (i.e. from Exif), use the
                                     // file system date/time information
@@ -361,7 +361,7 @@ namespace com.mivenia.gfx.dialogs {
                         string strExifDatum = exif.DateTimeOriginal;
                         if (!string.IsNullOrEmpty(strExifDatum)) {
                             try {
-                                DateTime? t = mivenia.framework.common.StringManipulation.UmwandelnZuDatum(strExifDatum);
+                                DateTime? t = mivenia.framework.common.StringTools.UmwandelnZuDatum(strExifDatum);
                                 if (t == null) {
                                     // Fallback. If we don't have a western format date (i.e. from Exif), use the
                                     // file system date/time information

@@ -22,6 +22,7 @@ namespace com.mivenia.video.dialogs
             });
             Controls.Add(close);
             CancelButton = close;
+            ActiveControl = close;
         }
     }
 }

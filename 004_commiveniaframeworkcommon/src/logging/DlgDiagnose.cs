@@ -29,6 +29,12 @@ namespace com.mivenia.framework.common.logging
             Controls.Add(_text);
             Controls.Add(close);
             CancelButton = close;
+            ActiveControl = close;
+            Shown += (sender, e) =>
+            {
+                _text.Select(_text.TextLength, 0);
+                _text.ScrollToCaret();
+            };
             ShowText(null);
         }
 

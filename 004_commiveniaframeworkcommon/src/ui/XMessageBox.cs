@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
@@ -227,30 +226,21 @@ namespace com.mivenia.framework.common.ui.XMessageBox
             }
 
             /// <summary>
-            /// The text with each "{address}" shown as a link.
+            /// The text without the braces of its links, and below it each "{address}" as a link.
             /// </summary>
-            private LinkLabel MessageLabel(string text)
+            private Control MessageLabel(string text)
             {
-                var label = new LinkLabel { AutoSize = true, MaximumSize = new Size(600, 0), Margin = new Padding(10, 5, 10, 15) };
-                var links = new List<LinkLabel.Link>();
-                var shown = new StringBuilder();
-                var last = 0;
+                var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Margin = new Padding(10, 5, 10, 15) };
                 text = text ?? string.Empty;
+                panel.Controls.Add(new Label { Text = Regex.Replace(text, @"\{([^{}]*)\}", "$1"), AutoSize = true, MaximumSize = new Size(600, 0) });
                 foreach (Match match in Regex.Matches(text, @"\{([^{}]*)\}"))
                 {
-                    shown.Append(text, last, match.Index - last);
-                    links.Add(new LinkLabel.Link(shown.Length, match.Groups[1].Length, match.Groups[1].Value));
-                    shown.Append(match.Groups[1].Value);
-                    last = match.Index + match.Length;
+                    var address = match.Groups[1].Value;
+                    var link = new LinkLabel { Text = address, AutoSize = true };
+                    link.LinkClicked += (sender, e) => OpenLink(address);
+                    panel.Controls.Add(link);
                 }
-                label.Text = shown.Append(text.Substring(last)).ToString();
-                label.Links.Clear();
-                foreach (var link in links)
-                {
-                    label.Links.Add(link);
-                }
-                label.LinkClicked += (sender, e) => OpenLink((string)e.Link.LinkData);
-                return label;
+                return panel;
             }
 
             private void OpenLink(string address)
