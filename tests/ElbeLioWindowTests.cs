@@ -52,6 +52,28 @@ namespace com.mivenia.tests
                 Assert.Equal("00:00:00:040", time.Text);
                 Press(window, Keys.Prior);
                 Assert.Equal("00:00:00:000", time.Text);
+
+                var slider = Field<SelectionRangeSlider>(window, "_trackBar");
+                slider.Value = slider.Maximum / 2;
+                window.GetType().GetMethod("TrackBarMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(window, new object[] { slider, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                Assert.Equal("00:00:01:480", time.Text);
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void AVideoDroppedOnTheEmptyWindowOpens()
+        {
+            var video = Clips.Make(Clips.NewFolder(), "abgelegt.mp4");
+            using (var window = new DlgVideoconverterMain())
+            {
+                window.Show();
+                Application.DoEvents();
+                var drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { video }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+                window.GetType().GetMethod("FormMainDragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window, new object[] { window, drop });
+
+                Assert.Equal("abgelegt.mp4 - 2 Sek", Field<ToolStripStatusLabel>(window, "_sbFilm").Text);
                 window.Close();
             }
         }
