@@ -238,8 +238,9 @@ namespace com.mivenia.video
             using (LogManager.GetTracer(Logger))
             {
                 // Part 2 is started only after part 1's worker pass has completed, because a
-                // BackgroundWorker cannot be restarted while it is still busy.
-                if (_currentStepSplit == 0)
+                // BackgroundWorker cannot be restarted while it is still busy, and only when part 1
+                // succeeded.
+                if (_currentStepSplit == 0 && !ErrorOccured)
                 {
                     _currentStepSplit = 1;
                     SplitVideo();
@@ -720,7 +721,7 @@ namespace com.mivenia.video
                     if (length > 60 * 10 * VideoTimeBase) // preset ultrafast for film longer then 10 min
                         settings.CustomOutputArgs = String.Format(" -ss {0} -t {1}  -preset ultrafast", theStart, theLength);
                     else
-                        settings.CustomOutputArgs = String.Format(" -ss {0} -t {1}  -b:v {2}", theStart, theLength, VideoBitRate);
+                        settings.CustomOutputArgs = String.Format(" -ss {0} -t {1} {2}", theStart, theLength, String.IsNullOrEmpty(VideoBitRate) ? "" : " -b:v " + VideoBitRate);
                     // -noautorotate keeps the pixels as stored, so the piece does not get rotated
                     // a second time by its own rotate tag.
                     settings.CustomInputArgs = " -noautorotate";
@@ -741,10 +742,7 @@ namespace com.mivenia.video
                     }
                     else
                     {
-                        ErrorOccured = true;
-                        String err = "SplitVideo " + _currentVideoFileName + " schlug fehl: " + ex.Message;
-                        ErrorMessage = err;
-                        Logger.Error(err);
+                        EndError("SplitVideo " + _currentVideoFileName + " schlug fehl: " + ex.Message);
                     }
                 }
                 catch (Exception ex)
@@ -1307,8 +1305,7 @@ namespace com.mivenia.video
             using (LogManager.GetTracer(Logger))
             {
                 Assert.AssertNotNullOrEmpty(_currentVideoFileName, "Keine Datei geoeffnet");
-                // Threshold is limited to 1 to 99 because it becomes the decimal digits of the
-                // scene score limit.
+                // Threshold is a percentage from 1 to 99 of the scene score.
                 Assert.AssertTrue(Threshold > 0 && Threshold < 100, "Threshold muss zwischen 1 und 99 sein");
                 _currentStepConversion = 0;
                 try
@@ -1326,8 +1323,8 @@ namespace com.mivenia.video
                     var fileName = Path.GetFileNameWithoutExtension(_currentVideoFileName);
                     var filePathBase = destinationFolder != null ? Path.Combine(destinationFolder, fileName) : fileName;
                     _filePathSceneChange = filePathBase + "-scd";
-                    // Threshold kann möglicherweise justiert werden. 
-                    var outputSettings = " -filter:v \"select='gt(scene,0." + Threshold + ")',showinfo\" -vsync 0 ";
+                    // Threshold is a percentage: 5 gives a scene score limit of 0.05.
+                    var outputSettings = " -filter:v \"select='gt(scene," + (Threshold / 100.0).ToString(CultureInfo.InvariantCulture) + ")',showinfo\" -vsync 0 ";
                     // "%05d" numbers the output images from 1 with five digits. This matches the
                     // _sceneChangeNumber.ToString("00000") names that are recorded in the log
                     // handler.
@@ -1461,7 +1458,7 @@ namespace com.mivenia.video
 
                 // Keeps the source video bitrate so that the rotated copy has a comparable
                 // quality.
-                var cmd = string.Format(" -vf \"{0}\" {1} -b:v {2}", _rotateFilter, RotateCustomOutputArgs, bitRate);
+                var cmd = string.Format(" -vf \"{0}\" {1}{2}", _rotateFilter, RotateCustomOutputArgs, String.IsNullOrEmpty(bitRate) ? "" : " -b:v " + bitRate);
 
                 ConvertSettings settings = new ConvertSettings()
                 {

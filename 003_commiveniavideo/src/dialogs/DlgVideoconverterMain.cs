@@ -498,9 +498,13 @@ namespace com.mivenia.video.dialogs
 			{
 				SaveErrorFile(result);
     		}
+			else
+			{
+				Environment.ExitCode = 0;
+			}
 			// Unhooked so that FormMainClosing neither overwrites the .err written above nor
-			// changes the exit code. The value set in FormMainLoad stays. The suppressed-message
-			// store in FormMainClosing is skipped as well.
+			// changes the exit code. The suppressed-message store in FormMainClosing is skipped
+			// as well.
 			Closing -= FormMainClosing;
 			Close();
 		}
@@ -1709,6 +1713,8 @@ namespace com.mivenia.video.dialogs
 						Environment.ExitCode = 0;
 						ClearErrorFile(true);
 					}
+					// Application.Exit raises no Closing event on Windows, but does under Mono.
+					Closing -= FormMainClosing;
 					Application.Exit();
 				}
 			}
