@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using com.mivenia.framework.common.ui.XMessageBox;
 using com.mivenia.transfer.tools;
@@ -60,6 +59,7 @@ namespace com.mivenia.tests
                 Assert.Equal("00:00:01:480", time.Text);
                 window.Close();
             }
+            ElbeLioJobsTests.ForgetWindows();
         }
 
         [Fact]
@@ -76,6 +76,7 @@ namespace com.mivenia.tests
                 Assert.Equal("abgelegt.mp4 - 2 Sek", Field<ToolStripStatusLabel>(window, "_sbFilm").Text);
                 window.Close();
             }
+            ElbeLioJobsTests.ForgetWindows();
         }
 
         [Fact]
@@ -91,9 +92,11 @@ namespace com.mivenia.tests
                 XMessageBox.LoadSuppressedMessages(file);
                 Assert.Equal(1, count);
 
-                var answer = Task.Run(() => XMessageBox.Show(null, "Fortfahren?", "Schneiden", MessageBoxButtons.YesNo, MessageBoxIcon.Question, true));
-                Assert.True(answer.Wait(TimeSpan.FromSeconds(10)), "the suppressed message was shown");
-                Assert.Equal(DialogResult.No, answer.Result);
+                // were it shown, it would be answered Yes
+                using (ElbeLioJobsTests.Answer("Ja"))
+                {
+                    Assert.Equal(DialogResult.No, XMessageBox.Show(null, "Fortfahren?", "Schneiden", MessageBoxButtons.YesNo, MessageBoxIcon.Question, true));
+                }
 
                 XMessageBox.StoreSuppressedMessages(file);
                 XMessageBox.LoadSuppressedMessages(file);

@@ -1412,6 +1412,7 @@ namespace com.mivenia.video.dialogs
 				else
 				{
 					_autoClickTimer.Enabled = false;
+					_videoConverter.FastPlayFactor = 1;
 					GotoFirstFrame();
 
 					buttonRun.Visible = true;
@@ -1434,6 +1435,7 @@ namespace com.mivenia.video.dialogs
 			using (LogManager.GetTracer(Logger))
 			{
 				_autoClickTimer.Enabled = false;
+				_videoConverter.FastPlayFactor = 1;
 
 				buttonRun.Visible = true;
 				buttonPause.Visible = false;
@@ -2150,7 +2152,7 @@ namespace com.mivenia.video.dialogs
 					if (minimumWasChanged)
 					{
 						_trackBar.Value = _trackBar.SelectedMinimum;
-						_startTrimPositionInMicroseconds = _currentPositionInMicroseconds;
+						_startTrimPositionInMicroseconds = (long)(1.0 * _trackBar.Value / _trackBar.Maximum * _videoConverter.DurationInMicroSeconds);
 						if (_endTrimPositionInMicroseconds == 0)
 						{
 							ShowProgramMessage("Bitte noch hinten kürzen", InfoEntry.Info);
@@ -2159,7 +2161,7 @@ namespace com.mivenia.video.dialogs
 					else
 					{
 						_trackBar.Value = _trackBar.SelectedMaximum;
-						_endTrimPositionInMicroseconds = _currentPositionInMicroseconds;
+						_endTrimPositionInMicroseconds = (long)(1.0 * _trackBar.Value / _trackBar.Maximum * _videoConverter.DurationInMicroSeconds);
 						if (_startTrimPositionInMicroseconds == 0)
 						{
 							ShowProgramMessage("Bitte noch vorne kürzen", InfoEntry.Info);
