@@ -282,6 +282,33 @@ namespace com.mivenia.tests
             Assert.StartsWith("Zum Film", Status);
 
             Assert.Equal(new[] { "schnitt-scd00001.jpg" }, Directory.GetFiles(stills).Select(Path.GetFileName));
+
+            // a second run numbers its stills anew
+            File.Delete(Directory.GetFiles(stills).Single());
+            Answer("Ja");
+            Click("BtnExplodeClick");
+            WaitForOperation();
+            Assert.Equal("Zum Film schnitt.mp4 wurden erfolgreich 1 Szenenbilder erstellt.", Status);
+            Assert.Equal(new[] { "schnitt-scd00001.jpg" }, Directory.GetFiles(stills).Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public void TheMetadataViewShowsTheStreamsAndTheCreationTime()
+        {
+            var video = Path.Combine(_folder, "datum.mp4");
+            Clips.Run("-y -v error -f lavfi -i testsrc=size=160x120:rate=25 -t 1 -metadata creation_time=2019-07-01T10:00:00Z \"" + video + "\"");
+            Open(video);
+            var report = string.Empty;
+
+            Answer(dialog =>
+            {
+                report = Controls<TextBox>(dialog).Single().Text;
+                dialog.Close();
+            });
+            Click("BtnInfoClick");
+
+            Assert.Contains("Creation Time                           : 2019-07-01T10:00:00", report);
+            Assert.Contains("Width                                   : 160", report);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ namespace com.mivenia.video {
   using NReco.VideoInfo;
   using System;
   using System.Collections.Generic;
+  using System.Linq;
   using System.Text;
   using System.Xml.XPath;
 
@@ -180,8 +181,9 @@ namespace com.mivenia.video {
         foreach (var attr in _videoFormatAttr) {
           toReturn += FormatAttrLine(attr.Value, GetFormatAttributeValue(attr.Key));
         }
-        // This line is added only when the format has at least one tag.
-        toReturn += _videoInfo.FormatTags.Length != 0 ? FormatAttrLine("Creation Time", _videoInfo.FormatTags[0].Value) : String.Empty;
+        // This line is added only when the format has a creation_time tag.
+        var creationTime = _videoInfo.FormatTags.FirstOrDefault(tag => tag.Key == "creation_time");
+        toReturn += creationTime.Value != null ? FormatAttrLine("Creation Time", creationTime.Value) : String.Empty;
         return toReturn;
       }
     }

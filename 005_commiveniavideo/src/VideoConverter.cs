@@ -1323,6 +1323,10 @@ namespace com.mivenia.video
                     var fileName = Path.GetFileNameWithoutExtension(_currentVideoFileName);
                     var filePathBase = destinationFolder != null ? Path.Combine(destinationFolder, fileName) : fileName;
                     _filePathSceneChange = filePathBase + "-scd";
+                    // ffmpeg numbers the stills of each run from 1 again.
+                    _sceneChangeNumber = 1;
+                    _explodedFiles.Clear();
+                    _mapExplodedTimeStamps.Clear();
                     // Threshold is a percentage: 5 gives a scene score limit of 0.05.
                     var outputSettings = " -filter:v \"select='gt(scene," + (Threshold / 100.0).ToString(CultureInfo.InvariantCulture) + ")',showinfo\" -vsync 0 ";
                     // "%05d" numbers the output images from 1 with five digits. This matches the
@@ -1381,6 +1385,7 @@ namespace com.mivenia.video
                 // progress bar sees only step counts from 1 to NumParts.
                 _explodeEventsOnly = true;
                 _explodedFiles.Clear();
+                _mapExplodedTimeStamps.Clear();
                 // SaveExplodeThumnail temporarily points _currentVideoFileName at the image path.
                 // The finally block restores the video name even if an exception is thrown.
                 var temporaryVideoFile = _currentVideoFileName;

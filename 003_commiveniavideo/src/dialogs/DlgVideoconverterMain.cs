@@ -71,8 +71,8 @@ namespace com.mivenia.video.dialogs
 
 		private readonly string[] _convert4WebOptions = new[]
 													   {
-														   "ultrafast", "superfast", "veryfast", "faster", "fast", "slow",
-														   "slower", "veryslow"
+														   "ultrafast", "superfast", "veryfast", "faster", "fast", "veryslow",
+														   "slower", "slow"
 													   };
 
 		private const string FileNameSuppressedMessages = "elbeLioSuppressedMessages";
