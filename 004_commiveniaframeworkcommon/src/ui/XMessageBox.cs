@@ -218,6 +218,7 @@ namespace com.mivenia.framework.common.ui.XMessageBox
                 layout.Controls.Add(buttonPanel, 0, 2);
                 layout.SetColumnSpan(buttonPanel, 2);
                 Controls.Add(layout);
+                ActiveControl = (Control)AcceptButton;
             }
 
             public bool DontShowAgain
