@@ -721,7 +721,7 @@ namespace com.mivenia.video
                     if (length > 60 * 10 * VideoTimeBase) // preset ultrafast for film longer then 10 min
                         settings.CustomOutputArgs = String.Format(" -ss {0} -t {1}  -preset ultrafast", theStart, theLength);
                     else
-                        settings.CustomOutputArgs = String.Format(" -ss {0} -t {1} {2}", theStart, theLength, String.IsNullOrEmpty(VideoBitRate) ? "" : " -b:v " + VideoBitRate);
+                        settings.CustomOutputArgs = String.Format(" -ss {0} -t {1} {2}", theStart, theLength, BitRateArgument(VideoBitRate));
                     // -noautorotate keeps the pixels as stored, so the piece does not get rotated
                     // a second time by its own rotate tag.
                     settings.CustomInputArgs = " -noautorotate";
@@ -1463,7 +1463,7 @@ namespace com.mivenia.video
 
                 // Keeps the source video bitrate so that the rotated copy has a comparable
                 // quality.
-                var cmd = string.Format(" -vf \"{0}\" {1}{2}", _rotateFilter, RotateCustomOutputArgs, String.IsNullOrEmpty(bitRate) ? "" : " -b:v " + bitRate);
+                var cmd = string.Format(" -vf \"{0}\" {1}{2}", _rotateFilter, RotateCustomOutputArgs, BitRateArgument(bitRate));
 
                 ConvertSettings settings = new ConvertSettings()
                 {
@@ -1648,6 +1648,12 @@ namespace com.mivenia.video
                     FrameRate = videoStreams[0].FrameRate;
                 }
             }
+        }
+
+        // " -b:v <rate>", or nothing for a stream that names no bit rate (MKV, WebM)
+        private static string BitRateArgument(string bitRate)
+        {
+            return String.IsNullOrEmpty(bitRate) ? String.Empty : " -b:v " + bitRate;
         }
 
         // Den Int-Wert aus einen string lesen
