@@ -14,7 +14,7 @@ namespace com.mivenia.tests
     {
         private readonly string _folder = Clips.NewFolder();
 
-        private static int ElbeLio(string video, string options)
+        internal static int ElbeLio(string video, string options)
         {
             var elbeLio = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "elbeLio.exe");
             using (var run = Process.Start(new ProcessStartInfo("mono", "\"" + elbeLio + "\" \"" + video + "\" " + options) { UseShellExecute = false }))

@@ -73,15 +73,13 @@ namespace com.mivenia.tests
         {
             for (var i = 0; i < times; i++)
             {
-                typeof(DlgVideoconverterMain).GetMethod("FormMainKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(_window, new object[] { _window, new KeyEventArgs(keys) });
+                ElbeLioWindowTests.Press(_window, keys);
             }
-            Application.DoEvents();
         }
 
         private T Field<T>(string name)
         {
-            return (T)typeof(DlgVideoconverterMain).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_window);
+            return ElbeLioWindowTests.Field<T>(_window, name);
         }
 
         private string Time

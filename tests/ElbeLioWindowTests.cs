@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -18,12 +17,12 @@ namespace com.mivenia.tests
     {
         private const string PicdbKey = @"Software\VB and VBA Program Settings\PictureDB\picdb";
 
-        private static T Field<T>(object form, string name)
+        internal static T Field<T>(object form, string name)
         {
             return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
-        private static void Press(Form form, Keys key)
+        internal static void Press(Form form, Keys key)
         {
             form.GetType().GetMethod("FormMainKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(form, new object[] { form, new KeyEventArgs(key) });
@@ -156,12 +155,9 @@ namespace com.mivenia.tests
         public void ASingleArgumentIsSplitIntoTheVideoAndItsOptions()
         {
             var video = Clips.Make(Clips.NewFolder(), "clip.mp4");
-            var elbeLio = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "elbeLio.exe");
-            using (var run = Process.Start(new ProcessStartInfo("mono", "\"" + elbeLio + "\" \"" + video + " grepmode silent\"") { UseShellExecute = false }))
-            {
-                Assert.True(run.WaitForExit(60000));
-                Assert.Equal(0, run.ExitCode);
-            }
+
+            // the video and its options in one quoted argument
+            Assert.Equal(0, ElbeLioBatchTests.ElbeLio(video + " grepmode silent", string.Empty));
             Assert.True(File.Exists(Path.ChangeExtension(video, ".jpg")));
             Assert.True(File.Exists(Path.ChangeExtension(video, ".ok")));
             Assert.False(File.Exists(Path.ChangeExtension(video, ".err")));

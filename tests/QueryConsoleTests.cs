@@ -36,18 +36,7 @@ namespace com.mivenia.tests
 
         private static string Run(string[] args)
         {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                Program.Main(args);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
+            return SyroRixTests.ConsoleOutputOf(() => Program.Main(args));
         }
 
         private static List<string> Sql(string sql)

@@ -12,12 +12,20 @@ namespace com.mivenia.tests
         {
             var main = Assembly.Load("syroRix").GetType("MetaDataExtractor.Program")
                 .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
+            return ConsoleOutputOf(() => main.Invoke(null, new object[] { args }));
+        }
+
+        /// <summary>
+        /// What the program printed to the console while it ran.
+        /// </summary>
+        internal static string ConsoleOutputOf(Action run)
+        {
             var output = new StringWriter();
             var console = Console.Out;
             Console.SetOut(output);
             try
             {
-                main.Invoke(null, new object[] { args });
+                run();
             }
             finally
             {
