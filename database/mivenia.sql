@@ -38,9 +38,11 @@ CREATE TABLE logbook (
   aktion VARCHAR(100)
 );
 
+-- Keywords, categories and places are trees: idparent is the term above (NULL at the top).
 CREATE TABLE schlagwort (
   id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-  name VARCHAR(59) NOT NULL UNIQUE
+  name VARCHAR(59) NOT NULL UNIQUE,
+  idparent INT REFERENCES schlagwort (id)
 );
 
 CREATE TABLE bildschlagwort (
@@ -51,7 +53,8 @@ CREATE TABLE bildschlagwort (
 
 CREATE TABLE kategorie (
   id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-  name VARCHAR(29) NOT NULL UNIQUE
+  name VARCHAR(29) NOT NULL UNIQUE,
+  idparent INT REFERENCES kategorie (id)
 );
 
 CREATE TABLE bildkategorie (
@@ -62,7 +65,8 @@ CREATE TABLE bildkategorie (
 
 CREATE TABLE ort (
   id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-  name VARCHAR(29) NOT NULL UNIQUE
+  name VARCHAR(29) NOT NULL UNIQUE,
+  idparent INT REFERENCES ort (id)
 );
 
 CREATE TABLE bildort (

@@ -115,7 +115,7 @@ namespace com.mivenia.tests
             return Answer(dialog => Controls<Button>(dialog).Single(b => b.Text == button).PerformClick());
         }
 
-        private static IEnumerable<T> Controls<T>(Control parent)
+        internal static IEnumerable<T> Controls<T>(Control parent)
         {
             foreach (Control child in parent.Controls)
             {

@@ -20,7 +20,7 @@ namespace com.mivenia.tests
 
         public QueryConsoleTests()
         {
-            Sql("DELETE FROM markierung; DELETE FROM t_markierung; DELETE FROM bildschlagwort; DELETE FROM bildkategorie;" +
+            Sql("UPDATE kategorie SET idparent = NULL; DELETE FROM markierung; DELETE FROM t_markierung; DELETE FROM bildschlagwort; DELETE FROM bildkategorie;" +
                 "DELETE FROM bildort; DELETE FROM bildperson; DELETE FROM logbook; DELETE FROM schlagwort; DELETE FROM kategorie;" +
                 "DELETE FROM ort; DELETE FROM person; DELETE FROM bild;" +
                 "INSERT INTO bild (id, pfad) VALUES (1, 'a.jpg'), (2, 'b.jpg'), (3, 'c.jpg'), (4, 'd.jpg');" +
@@ -39,7 +39,7 @@ namespace com.mivenia.tests
             return SyroRixTests.ConsoleOutputOf(() => Program.Main(args));
         }
 
-        private static List<string> Sql(string sql)
+        internal static List<string> Sql(string sql)
         {
             var rows = new List<string>();
             var settings = new MySqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["mivenia"].ConnectionString)

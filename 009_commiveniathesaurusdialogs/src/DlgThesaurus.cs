@@ -16,7 +16,6 @@ namespace com.mivenia.thesaurus.dialogs
     using com.mivenia.thesaurus.code;
     using com.mivenia.thesaurusCore.code;
     using com.mivenia.thesaurusCore.mivenia.dal;
-    using com.mivenia.thesaurus.properties;
 
     #endregion
 
