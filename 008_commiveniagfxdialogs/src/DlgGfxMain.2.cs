@@ -15,12 +15,9 @@ using System.Threading;
 using System.Windows.Forms;
 using Atalasoft.Imaging;
 using Atalasoft.Imaging.Codec;
-using Atalasoft.Imaging.Codec.Raw;
 using Atalasoft.Imaging.Codec.Tiff;
-using Atalasoft.Imaging.ImageProcessing.Channel;
 using Atalasoft.Imaging.Metadata;
 using Atalasoft.Imaging.WinControls;
-using Atalasoft.Utils;
 using Microsoft.Win32.SafeHandles;
 using com.mivenia.framework.common;
 using com.mivenia.framework.common.logging;
@@ -166,6 +163,8 @@ namespace com.mivenia.gfx.dialogs
                                              MessageBoxIcon.Asterisk);
                                     }
                                     _imageViewer.Image = null;
+                                    // The question on closing is for the user; mivenia itself ends the kernel.
+                                    Closing -= MiveniaGfxFormClosing;
                                     Application.Exit();
                                     // Set after Exit so that the reply below is skipped; a real
                                     // shutdown is never answered.

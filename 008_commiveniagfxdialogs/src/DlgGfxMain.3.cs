@@ -9,10 +9,8 @@ using System.Xml;
 using com.mivenia.framework.common;
 using com.mivenia.framework.common.logging;
 
-using ICSharpCode.SharpZipLib.Zip;
 using Atalasoft.Imaging;
 using Atalasoft.Imaging.Codec;
-using Atalasoft.Imaging.Codec.Raw;
 using Atalasoft.Imaging.Metadata;
 using TiffFile = Atalasoft.Imaging.Codec.Tiff.TiffFile;
 using TiffDirectory = Atalasoft.Imaging.Codec.Tiff.TiffDirectory;

@@ -131,7 +131,7 @@ namespace com.mivenia.gfx.dialogs
                         // written, not the file's other APP markers.
                         jpegEncoder.AppMarkers = new JpegMarkerCollection();
                         bool removeOrientation = false;
-                        var oTag = exifCollection.LookupTag(ExifTagID.Orientation, ExifTagIfd.Main);
+                        var oTag = exifCollection.LookupTag(ExifTagID.Orientation, ExifTagIfd.PrimaryIfd);
                         if (oTag != null) {
                             var data = GetExifDataString(oTag);
 
@@ -174,7 +174,7 @@ namespace com.mivenia.gfx.dialogs
                             // A null buffer adds no EXIF marker; IPTC tags are still written.
                             byte[] buffer = collection.ToByteArray();
                             if (buffer != null) {
-                                jpegEncoder.AppMarkers.Add(new JpegMarker(JpegMarkerTypes.AppExif, buffer));
+                                jpegEncoder.AppMarkers.Add(new JpegMarker(JpegMarkerTypes.Application1Exif, buffer));
                             }
                         }
                         catch (Exception) {
@@ -323,7 +323,7 @@ namespace com.mivenia.gfx.dialogs
                             // rebuilt one below, so the output never carries two EXIF blocks.
                             JpegMarkerCollection markers = new JpegMarkerCollection(_currentImagePath);
                             foreach (JpegMarker marker in markers) {
-                                if (marker.Type == JpegMarkerTypes.AppExif) // APP1
+                                if (marker.Type == JpegMarkerTypes.Application1Exif) // APP1
                                 {
                                     // Breaking right after Remove keeps the foreach from
                                     // continuing over a modified collection.
@@ -350,7 +350,7 @@ namespace com.mivenia.gfx.dialogs
                                 try {
                                     byte[] buffer = newCollection.ToByteArray();
                                     if (buffer != null) {
-                                        jpegEnc.AppMarkers.Add(new JpegMarker(JpegMarkerTypes.AppExif, buffer));
+                                        jpegEnc.AppMarkers.Add(new JpegMarker(JpegMarkerTypes.Application1Exif, buffer));
                                     }
                                 }
                                 catch (Exception) {
@@ -582,24 +582,22 @@ namespace com.mivenia.gfx.dialogs
                     return FunctionCodeIpcError;
                 }
 
-                // Dots become commas so the angle parses under a comma-decimal culture; under a
-                // dot-decimal culture "90.5" would be misread.
-                string angleStr = args.Substring(0, next).Replace('.', ',');
+                // Commas become dots, so "90,5" and "90.5" both parse in any culture.
+                string angleStr = args.Substring(0, next).Replace(',', '.');
 
                 Logger.Info("Winkel " + angleStr);
 
                 // Parsing happens outside the try, so a bad angle throws to the caller instead of
                 // producing the error reply.
-                var angle = double.Parse(angleStr);
+                var angle = double.Parse(angleStr, CultureInfo.InvariantCulture);
 
                 try {
                     OpenImage(fileNameSource);
 
                     TransformImage(fileNameOut, new RotateCommand(angle));
 
-                    // EXIF is rewritten on the source file, not on fileNameOut, after the rotated
-                    // image is saved.
-                    RotateExifData(fileNameSource, angle);
+                    // EXIF is rewritten on the rotated file after it is saved.
+                    RotateExifData(fileNameOut, angle);
 
                     reply = "FunctionCodeRotate done.";
                 } catch (Exception e) {

@@ -671,8 +671,8 @@ namespace com.mivenia.gfx.dialogs
 
                     // Mit den Pos-Parametern?
                     if (posX > 0 || posY > 0) {
-                        int iWidthX = (_imageViewer.Image.Width / 100) * posX;
-                        int iHigthY = (_imageViewer.Image.Height / 100) * posY;
+                        int iWidthX = _imageViewer.Image.Width * posX / 100;
+                        int iHigthY = _imageViewer.Image.Height * posY / 100;
                         parameters.Position = new Point(iWidthX, iHigthY);
                     }
                     else {
@@ -720,7 +720,7 @@ namespace com.mivenia.gfx.dialogs
                     }
 
                     canvas.DrawText(parameters.Text, parameters.Position, parameters.Font, new SolidFill(parameters.Color), new SolidFill(paramback), fmt);
-                    File.SetAttributes(dest, FileAttributes.Normal);
+                    if (File.Exists(dest)) File.SetAttributes(dest, FileAttributes.Normal);
                     _imageViewer.Save(dest, GetEncoder(_currentImageType));
                     reply = "OK#";
                 }
@@ -826,7 +826,7 @@ namespace com.mivenia.gfx.dialogs
 
         #region Helpers
 
-        private static string KuerzeBruch(string bruch, int maxLength, params string[] lstSufficesToRemove) {
+        private static string KuerzeBruch(string bruch, int maxLength = 10, params string[] lstSufficesToRemove) {
             using (LogManager.GetTracer(Logger)) {
                 string retVal = string.IsNullOrEmpty(bruch) ? "" : bruch;
 

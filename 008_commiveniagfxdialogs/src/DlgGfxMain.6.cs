@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
+using com.mivenia.framework.common.logging;
 using com.mivenia.metadata;
 
 namespace com.mivenia.gfx.dialogs {

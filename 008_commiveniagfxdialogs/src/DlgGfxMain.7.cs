@@ -3,22 +3,13 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Atalasoft.Imaging;
-using Atalasoft.Imaging.ImageProcessing.Color;
 using Atalasoft.Imaging.Metadata;
 using com.mivenia.framework.common.logging;
 using com.mivenia.framework.common.ui;
-using com.mivenia.gfx.business;
-using com.mivenia.metadata.common;
-using com.mivenia.metadata.serialize;
-using com.mivenia.metadata.Transform;
 using Atalasoft.Imaging.WinControls;
 using System.Collections.Generic;
-using Atalasoft.Imaging.Metadata.Xmp;
-using Atalasoft.Imaging.Codec.Xmp;
-using Atalasoft.Imaging.Metadata.Exif;
 
 using System.Globalization;
-using Atalasoft.Imaging.Metadata.Iptc;
 using com.mivenia.framework.common;
 namespace com.mivenia.gfx.dialogs
 {

@@ -381,7 +381,7 @@ namespace com.mivenia.gfx.dialogs
 							{
 								// The value is cast to string, so a non-string registry value
 								// throws and is logged, and the result stays "".
-								gfxZoomFileFormat = (string)keyParent.GetValue(MiveniaZoomFileFormat);
+								gfxZoomFileFormat = (string)keyParent.GetValue(MiveniaZoomFileFormat, "");
 								Logger.Info("Sklaierungsfileformat ist " + gfxZoomFileFormat);
 							}
 							else
