@@ -862,7 +862,7 @@ namespace com.mivenia.gfx.dialogs
 
                 if (_convertCodeNecessary)
                 {
-                    stringForConversion = ConvertCodePage(read, _codepageSource, _codepageDestination);
+                    stringForConversion = ConvertCodePage(stringForConversion, _codepageSource, _codepageDestination);
                 }
 
                 // Truncation happens before removals, replacements and trimming, so the result can

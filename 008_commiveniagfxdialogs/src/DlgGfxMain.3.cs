@@ -132,6 +132,8 @@ namespace com.mivenia.gfx.dialogs
         AddIptc(ref iptc, 2, IptcCopyrightNotice, 0, strCopyrightVermerk); // copyright
         AddIptc(ref iptc, 2, 10, 0, strDringlichkeit); //dringlichkeit
         AddIptc(ref iptc, 2, IptcCaption, 0, strObjektbeschreibung); //objektbeschreibung
+        DateTime? erstellt = StringTools.UmwandelnZuDatum(strErstellungsdatum);
+        AddIptc(ref iptc, 2, IptcDateCreated, 0, erstellt.HasValue ? erstellt.Value.ToString("yyyyMMdd") : ""); // CCYYMMDD
         //Ende add/Replace
 
         switch (_currentImageType)
@@ -611,8 +613,8 @@ namespace com.mivenia.gfx.dialogs
                     break;
                   }
 
-                  case IptcDateCreated:
-                    erstellungsdatum = tag.Data;
+                  case IptcDateCreated: // CCYYMMDD, read as dd.mm.yyyy
+                    erstellungsdatum = tag.Data.Length == 8 ? tag.Data.Substring(6, 2) + "." + tag.Data.Substring(4, 2) + "." + tag.Data.Substring(0, 4) : tag.Data;
                     break;
 
                   case IptcCountry:

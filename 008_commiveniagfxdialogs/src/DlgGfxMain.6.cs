@@ -508,15 +508,13 @@ namespace com.mivenia.gfx.dialogs {
 
             using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
             {
-                // When called off the UI thread, the method re-posts itself with BeginInvoke on
-                // the status bar's thread and returns at once. The change then happens
-                // asynchronously and the caller does not wait for it.
+                // The mode holds at once, for the request that reads it; off the UI thread the
+                // buttons and the registry follow through BeginInvoke on the status bar's thread.
+                _fastExif = b;
                 if (_statusBar.InvokeRequired) {
                     _statusBar.BeginInvoke(new SetBoolDelegate(SetFastExif), b);
                     return;
                 }
-
-                _fastExif = b;
 
                 // Exactly one of the two buttons is visible. btnSpeed turns fast mode on and shows
                 // only while it is off, and btnNoSpeed does the reverse.

@@ -265,14 +265,18 @@ namespace Atalasoft.Imaging.Codec
         }
 
         /// <summary>
-        /// The JFIF segment stays that of the compressed picture, which holds its resolution.
+        /// The JFIF segment stays that of the compressed picture, which holds its resolution; IPTC
+        /// tags take the place of the APP13 segments.
         /// </summary>
         private byte[] WithMarkers(byte[] jpeg)
         {
             var markers = new List<JpegMarker>(new JpegMarkerCollection(jpeg).Where(JpegMarkerCollection.IsJfif));
             markers.AddRange((AppMarkers ?? new JpegMarkerCollection()).Where(m => !JpegMarkerCollection.IsJfif(m)));
-            if (IptcTags != null && IptcTags.Count > 0)
-                markers.Add(new JpegMarker(JpegMarkerTypes.Application13, IptcTags.CreatePhotoshopBlock()));
+            if (IptcTags != null)
+            {
+                markers.RemoveAll(m => m.Type == JpegMarkerTypes.Application13);
+                if (IptcTags.Count > 0) markers.Add(new JpegMarker(JpegMarkerTypes.Application13, IptcTags.CreatePhotoshopBlock()));
+            }
             if (ComText != null)
                 markers.AddRange(ComText.Select(text => new JpegMarker(JpegMarkerTypes.Comment, Encoding.UTF8.GetBytes(text))));
             return JpegMarkerCollection.Replace(jpeg, markers);

@@ -202,17 +202,26 @@ namespace Atalasoft.Imaging.Metadata
     }
 
     /// <summary>
-    /// IPTC IIM records; their text is kept byte for byte (ISO-8859-1), so that the caller can
-    /// convert it from the character set that record 1:90 names.
+    /// IPTC IIM records; their text is UTF-8 when record 1:90 says so, else ISO-8859-1.
     /// </summary>
     public class IptcCollection : IEnumerable<IptcTag>
     {
-        internal static readonly Encoding Bytes = Encoding.GetEncoding(28591);
+        private const string Utf8 = "\u001B%G";
+        private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
         private static readonly byte[] PhotoshopHeader = Encoding.ASCII.GetBytes("Photoshop 3.0\0");
         private readonly List<IptcTag> _tags = new List<IptcTag>();
 
         public int Count { get { return _tags.Count; } }
-        public void Add(IptcTag tag) { _tags.Add(tag); }
+
+        /// <summary>
+        /// Adds the tag, in place of one with the same record, dataset and index.
+        /// </summary>
+        public void Add(IptcTag tag)
+        {
+            IptcTag old = LookupTag(tag.Section, tag.ID, tag.Index);
+            if (old == null) _tags.Add(tag);
+            else _tags[_tags.IndexOf(old)] = tag;
+        }
         public IEnumerator<IptcTag> GetEnumerator() { return _tags.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
@@ -228,9 +237,10 @@ namespace Atalasoft.Imaging.Metadata
         {
             using (var block = new MemoryStream())
             {
+                Encoding encoding = LookupTag(1, 90, 0) != null && LookupTag(1, 90, 0).Data == Utf8 ? Encoding.UTF8 : Latin1;
                 foreach (IptcTag tag in _tags.OrderBy(t => t.Section))
                 {
-                    byte[] data = Bytes.GetBytes(tag.Data);
+                    byte[] data = (tag.Section == 1 ? Latin1 : encoding).GetBytes(tag.Data);
                     block.Write(new byte[] { 0x1C, (byte)tag.Section, (byte)tag.ID, (byte)(data.Length >> 8), (byte)data.Length }, 0, 5);
                     block.Write(data, 0, data.Length);
                 }
@@ -255,10 +265,14 @@ namespace Atalasoft.Imaging.Metadata
         internal static IptcCollection Parse(byte[] block)
         {
             var iptc = new IptcCollection();
+            Encoding encoding = Latin1;
             for (int i = 0; i + 5 <= block.Length && block[i] == 0x1C;)
             {
                 int length = (block[i + 3] << 8) + block[i + 4];
-                iptc.Add(new IptcTag(block[i + 1], block[i + 2], 0, Bytes.GetString(block, i + 5, Math.Min(length, block.Length - i - 5))));
+                int index = iptc.Count(t => t.Section == block[i + 1] && t.ID == block[i + 2]);
+                string data = (block[i + 1] == 1 ? Latin1 : encoding).GetString(block, i + 5, Math.Min(length, block.Length - i - 5));
+                if (block[i + 1] == 1 && block[i + 2] == 90 && data == Utf8) encoding = Encoding.UTF8;
+                iptc.Add(new IptcTag(block[i + 1], block[i + 2], index, data));
                 i += 5 + length;
             }
             return iptc;
@@ -282,7 +296,7 @@ namespace Atalasoft.Imaging.Metadata
     public class IptcParser
     {
         /// <summary>
-        /// The IPTC records of a JPEG or TIFF file, or null when it has none.
+        /// The IPTC records of a JPEG or TIFF file; none for a file without them.
         /// </summary>
         public IptcCollection ParseFromImage(string file)
         {
@@ -299,7 +313,7 @@ namespace Atalasoft.Imaging.Metadata
                 TiffTag tag = reader.ReadDirectory(reader.FirstDirectory).FirstOrDefault(t => t.ID == (int)TiffTagID.IptcNaa);
                 if (tag != null) block = TiffReader.AsBytes(tag.Data);
             }
-            return block == null ? null : IptcCollection.Parse(block);
+            return block == null ? new IptcCollection() : IptcCollection.Parse(block);
         }
     }
 

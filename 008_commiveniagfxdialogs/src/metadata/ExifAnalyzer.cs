@@ -79,17 +79,17 @@ namespace com.mivenia.metadata
         public bool GetGPSData()
         {
             if (!HasGpsData) return false;
-            GPSLatitudeAsString = Degrees(GetTagByNameIgnoreCase("GPSLatitude"));
-            GPSLongitudeAsString = Degrees(GetTagByNameIgnoreCase("GPSLongitude"));
+            GPSLatitudeAsString = Degrees(GetTagByNameIgnoreCase("GPSLatitude"), GetTagByNameIgnoreCase("GPSLatitudeRef"));
+            GPSLongitudeAsString = Degrees(GetTagByNameIgnoreCase("GPSLongitude"), GetTagByNameIgnoreCase("GPSLongitudeRef"));
             GPSAltitudeAsString = Number(GetTagByNameIgnoreCase("GPSAltitude"), GetTagByNameIgnoreCase("GPSAltitudeRef"));
             GPSImgDirectionAsString = Number(GetTagByNameIgnoreCase("GPSImgDirection"), null);
             return true;
         }
 
-        private static string Degrees(string value)
+        private static string Degrees(string value, string reference)
         {
-            string[] parts = value.Split(' ');
-            return parts.Length > 1 && (parts[1] == "S" || parts[1] == "W") ? "-" + parts[0] : parts[0];
+            string number = value.Split(' ')[0];
+            return reference != null && (reference.StartsWith("S") || reference.StartsWith("W")) ? "-" + number : number;
         }
 
         private static string Number(string value, string reference)
