@@ -12,10 +12,29 @@ CREATE TABLE benutzer (
 CREATE SQL SECURITY INVOKER VIEW user AS
   SELECT id, login, name, SUBSTRING_INDEX(USER(), '@', 1) AS user FROM benutzer;
 
+-- pfad is the name of the picture file (B<id>.<ext>, its thumbnail t<pfad>); art 1 is a RAW file
+-- and art 2 a special file, named in datei, that the picture stands for.
 CREATE TABLE bild (
   id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   pfad VARCHAR(260) NOT NULL,
-  datum DATETIME
+  datum DATETIME,
+  art INT NOT NULL DEFAULT 0,
+  datei VARCHAR(260),
+  beschreibung VARCHAR(2000),
+  eingefuegt DATETIME
+);
+
+-- The extra files that the RAW converter made for a RAW file: its sidecar, then its picture.
+CREATE TABLE zusatzdatei (
+  id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  idbild INT NOT NULL REFERENCES bild (id),
+  pfad VARCHAR(260) NOT NULL
+);
+
+-- The folders that hold the picture files, each with the subfolders raw and special.
+CREATE TABLE bildverzeichnis (
+  id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  pfad VARCHAR(260) NOT NULL
 );
 
 CREATE TABLE markierung (

@@ -13,7 +13,7 @@ using com.mivenia.administration.core;
 using com.mivenia.administration.dbcheck.Properties;
 using com.mivenia.framework.common.logging;
 using com.mivenia.framework.common.ui.XMessageBox;
-using com.mivenia.transfer.tools;
+using com.mivenia.framework.common;
 using Resources = com.mivenia.administration.dbcheck.Properties.Resources;
 
 #endregion

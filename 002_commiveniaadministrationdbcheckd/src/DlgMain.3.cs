@@ -5,10 +5,8 @@ using System.Windows.Forms;
 using Atalasoft.Imaging;
 using com.mivenia.administration.core;
 using com.mivenia.framework.common;
-using com.mivenia.framework.common.configuration;
 using com.mivenia.framework.common.logging;
 using com.mivenia.framework.common.ui.XMessageBox;
-using com.mivenia.transfer.tools;
 using com.mivenia.administration.dbcheck.Properties;
 
 namespace com.mivenia.administration.dbcheck.dialogs
@@ -408,16 +406,16 @@ namespace com.mivenia.administration.dbcheck.dialogs
 								if (!_chkThumbnailsOnly)
 								{
 									int nbrZusatzdateien;
-									string filename1, filename2;
+									string filename1 = "", filename2 = "";
 									nbrZusatzdateien = 0;
           
 									if (_mapPathRaw.ContainsKey(guid))
 									{
 										// The extra files are transferred before the raw file
 										// itself, because GetZusatzdateien looks them up from the
-										// raw file's current path. A nonzero return skips the
+										// raw file's current path. A false return skips the
 										// extra files but not the raw file.
-										if (MiveniaAccessLayer.GetZusatzdateien(_mapPathRaw[guid], ref nbrZusatzdateien, out filename1, out filename2) == 0)
+										if (MiveniaAccessLayer.GetZusatzdateien(_mapPathRaw[guid], ref nbrZusatzdateien, ref filename1, ref filename2))
 										{
 											SaveTransferFile("RAW Zusatzdatei", filename1, destinationPath, MiveniaDatabaseFolderNameRaw, copyFiles, isSimulation, ref bytesTotal, ref bytesToMove);
 											// filename2 is only used when more than one extra file

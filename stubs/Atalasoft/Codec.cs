@@ -30,6 +30,18 @@ namespace Atalasoft.Imaging.Codec
         internal abstract bool IsValidFormat(string file, byte[] header);
         internal abstract Bitmap Read(string file);
 
+        /// <summary>
+        /// Reads the picture of a file stream (by its file, which a RAW needs) or of any other stream.
+        /// </summary>
+        public AtalaImage Read(Stream stream, ProgressEventHandler progress)
+        {
+            var file = stream as FileStream;
+            if (file != null) return new AtalaImage(Read(file.Name));
+            var content = new MemoryStream();
+            stream.CopyTo(content);
+            return new AtalaImage(ReadWithGdi(content.ToArray()));
+        }
+
         internal static Bitmap ReadWithGdi(byte[] content)
         {
             // The stream stays with the bitmap, which GDI+ reads from as long as it lives.
@@ -109,6 +121,19 @@ namespace Atalasoft.Imaging.Codec
         {
             byte[] header = Header(file);
             return new ImageInfo(new RawDecoder().IsValidFormat(file, header) ? ImageType.Raw : TypeOf(header));
+        }
+
+        /// <summary>
+        /// The decoder for the stream's first bytes (and its file's name); throws when none reads it.
+        /// </summary>
+        public static ImageDecoder GetDecoder(Stream stream)
+        {
+            var header = new byte[16];
+            stream.Read(header, 0, header.Length);
+            var file = stream as FileStream;
+            ImageDecoder found = s_decoders.FirstOrDefault(decoder => decoder.IsValidFormat(file == null ? "" : file.Name, header));
+            if (found == null) throw new ArgumentException("No decoder found for the stream");
+            return found;
         }
 
         internal static Bitmap Decode(string file)

@@ -13,6 +13,9 @@ using Atalasoft.Imaging.ColorManagement;
 
 namespace Atalasoft.Imaging
 {
+    /// <summary>The progress of a long image operation; the replacement reports none.</summary>
+    public delegate void ProgressEventHandler(object sender, EventArgs e);
+
     public enum PixelFormat { Other, Pixel8bppGrayscale, Pixel24bppBgr, Pixel32bppBgr, Pixel32bppBgra, Pixel32bppCmyk }
 
     public enum ResolutionUnit { Inch }
