@@ -215,11 +215,12 @@ namespace com.mivenia.tests
         {
             string png = Picture("b.png", 40, 30, ImageFormat.Png);
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "gfx.exe");
+            string slot = Path.Combine(Path.GetTempPath(), "mailslot", "slottest", ".fifo");
+            if (File.Exists(slot)) File.Delete(slot); // left by a kernel that was killed
             using (Process kernel = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" slottest") { UseShellExecute = false }))
             {
                 try
                 {
-                    string slot = Path.Combine(Path.GetTempPath(), "mailslot", "slottest", ".fifo");
                     for (int wait = 0; wait < 300 && !File.Exists(slot); wait++) Thread.Sleep(100);
                     Assert.Equal("40#30#0#2#\n", SyroRixTests.ConsoleOutputOf(() => GfxClient.Main(new[] { "slottest", "getImageAttributes#" + png + "#" })).Replace("\r", ""));
                     Setting("KeepAlive", "Ja");

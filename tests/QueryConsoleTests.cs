@@ -21,7 +21,7 @@ namespace com.mivenia.tests
         public QueryConsoleTests()
         {
             Sql("UPDATE kategorie SET idparent = NULL; DELETE FROM markierung; DELETE FROM t_markierung; DELETE FROM bildschlagwort; DELETE FROM bildkategorie;" +
-                "DELETE FROM bildort; DELETE FROM bildperson; DELETE FROM logbook; DELETE FROM schlagwort; DELETE FROM kategorie;" +
+                "DELETE FROM bildort; DELETE FROM bildperson; DELETE FROM logbook; DELETE FROM zusatzdatei; DELETE FROM schlagwort; DELETE FROM kategorie;" +
                 "DELETE FROM ort; DELETE FROM person; DELETE FROM bild;" +
                 "INSERT INTO bild (id, pfad) VALUES (1, 'a.jpg'), (2, 'b.jpg'), (3, 'c.jpg'), (4, 'd.jpg');" +
                 "INSERT INTO schlagwort (id, name) VALUES (1, 'Urlaub'), (2, 'Arbeit'), (3, 'Haus and Hof');" +

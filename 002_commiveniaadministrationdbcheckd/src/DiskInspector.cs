@@ -363,8 +363,8 @@ namespace com.mivenia.administration.dbcheck.dialogs
         }
 
         /// <summary>
-        /// The counter goes after the full name, extension included: "a.jpg" becomes "a.jpg_1",
-        /// then "a.jpg_2", until the name is free.
+        /// The counter goes before the extension, as in MoveFile: "a.jpg" becomes "a_1.jpg", then
+        /// "a_2.jpg", until the name is free.
         /// </summary>
         public static string GetNewFileName(string newPath, string zuloeschendeDatei)
         {
@@ -380,7 +380,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
                         do
                         {
                             i++;
-                            zieldatei = newPath + "\\" + Path.GetFileName(zuloeschendeDatei) + "_" + i;
+                            zieldatei = newPath + "\\" + Path.GetFileNameWithoutExtension(zuloeschendeDatei) + "_" + i + Path.GetExtension(zuloeschendeDatei);
 
                         } while (File.Exists(zieldatei));
                     }

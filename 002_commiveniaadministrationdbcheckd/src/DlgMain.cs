@@ -254,13 +254,14 @@ namespace com.mivenia.administration.dbcheck.dialogs
             {
                 Suspender.EndSuspension();
                 HideProgress();
-                // Found files are removed from the list here, after the worker is done, rather
+                // Found files are removed from the lists here, after the worker is done, rather
                 // than while ImportFromExistingPath enumerates chkLstFehlende.Items. Removing an
                 // item that is already gone has no effect, so a file recovered from two backup
                 // paths is harmless.
                 foreach (string correctedFile in _correctedFiles)
                 {
                     chkLstFehlende.Items.Remove(correctedFile);
+                    _lstMissingImages.Remove(correctedFile);
                 }
                 lblAnzahlFehlendeDateienInListe.Text = chkLstFehlende.Items.Count.ToString(CultureInfo.InvariantCulture);
                 // The search button stays visible only while missing files remain.

@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using Microsoft.Win32.SafeHandles;
 
 namespace com.mivenia.stubs
@@ -20,7 +21,7 @@ namespace com.mivenia.stubs
         private const int ReadOnlyNonBlocking = 0x800;
         private static readonly string Root = Path.Combine(Path.GetTempPath(), "mailslot");
         private static readonly List<Slot> s_slots = new List<Slot>();
-        private static readonly List<KeyValuePair<FileStream, string>> s_staged = new List<KeyValuePair<FileStream, string>>();
+        private static readonly List<Tuple<FileStream, string, int>> s_staged = new List<Tuple<FileStream, string, int>>();
         private static long s_counter;
 
         private class Slot
@@ -109,7 +110,7 @@ namespace com.mivenia.stubs
             if (!Directory.Exists(folder)) return new SafeFileHandle(new IntPtr(-1), false);
             string staged = Path.Combine(folder, string.Format("{0:D20}-{1}-{2}.part", DateTime.UtcNow.Ticks, System.Diagnostics.Process.GetCurrentProcess().Id, ++s_counter));
             var stream = new FileStream(staged, FileMode.CreateNew, FileAccess.Write);
-            lock (s_staged) s_staged.Add(new KeyValuePair<FileStream, string>(stream, staged));
+            lock (s_staged) s_staged.Add(Tuple.Create(stream, staged, Thread.CurrentThread.ManagedThreadId));
             return stream.SafeFileHandle;
         }
 
@@ -129,18 +130,19 @@ namespace com.mivenia.stubs
         }
 
         /// <summary>
-        /// The messages written since the last call become visible to their slots.
+        /// The messages written since the last call become visible to their slots, but for those
+        /// that another thread has opened and not yet written.
         /// </summary>
         private static void Post()
         {
             lock (s_staged)
             {
-                foreach (KeyValuePair<FileStream, string> staged in s_staged)
+                foreach (Tuple<FileStream, string, int> staged in s_staged.Where(s => s.Item3 == Thread.CurrentThread.ManagedThreadId || new FileInfo(s.Item2).Length > 0).ToList())
                 {
-                    staged.Key.Dispose();
-                    if (File.Exists(staged.Value)) File.Move(staged.Value, Path.ChangeExtension(staged.Value, ".msg"));
+                    staged.Item1.Dispose();
+                    if (File.Exists(staged.Item2)) File.Move(staged.Item2, Path.ChangeExtension(staged.Item2, ".msg"));
+                    s_staged.Remove(staged);
                 }
-                s_staged.Clear();
             }
         }
     }
