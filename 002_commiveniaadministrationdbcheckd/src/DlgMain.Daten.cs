@@ -128,7 +128,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
         /// </summary>
         private string[] Bildverzeichnisse()
         {
-            return lstPathes.Items.Cast<string>().Select(p => p.StartsWith(ToDeleteMarker) ? p.Substring(ToDeleteMarker.Length) : p).ToArray();
+            return lstPathes.Items.Cast<string>().Select(Ohne).ToArray();
         }
 
         #region Fortschritt
