@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -30,10 +31,22 @@ namespace com.mivenia.tests
         {
             Registry.CurrentUser.DeleteSubKeyTree(PicdbKey, false);
             Setting("GeoDatenPruefen", "ja");
-            _kernel = new DlgGfxMain("test");
-            // An error would show the window and start its server loop, which runs as long as the
-            // program does; a kernel that is shutting down stays hidden.
-            typeof(DlgGfxMain).GetField("_appIsShutDown", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_kernel, true);
+            _kernel = Kernel();
+        }
+
+        /// <summary>
+        /// A kernel on the slot "test" that takes its requests through Request alone. Its server loop
+        /// runs as long as the program does and would keep the test domain from unloading: it is
+        /// not started when the window is shown, and a kernel that is shutting down stays hidden on
+        /// an error.
+        /// </summary>
+        internal static DlgGfxMain Kernel()
+        {
+            var kernel = new DlgGfxMain("test");
+            typeof(DlgGfxMain).GetField("_appIsShutDown", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(kernel, true);
+            var worker = (BackgroundWorker)typeof(DlgGfxMain).GetField("_workerThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(kernel);
+            worker.DoWork -= (DoWorkEventHandler)Delegate.CreateDelegate(typeof(DoWorkEventHandler), kernel, "WorkerDoWork");
+            return kernel;
         }
 
         public void Dispose()

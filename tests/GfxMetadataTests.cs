@@ -29,8 +29,7 @@ namespace com.mivenia.tests
         {
             Registry.CurrentUser.DeleteSubKeyTree(PicdbKey, false);
             Setting("ja");
-            _kernel = new DlgGfxMain("test");
-            typeof(DlgGfxMain).GetField("_appIsShutDown", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_kernel, true);
+            _kernel = GfxKernelTests.Kernel();
         }
 
         public void Dispose()
