@@ -125,6 +125,9 @@ namespace com.mivenia.tests
             Assert.Equal("Zoom done", Request("zoom#" + jpeg + "#" + _folder + "/d.jpg#300#300#"));
             using (var image = Image.FromFile(_folder + "/d.jpg"))
                 Assert.Equal(new object[] { 400, 300f }, new object[] { image.Width, image.HorizontalResolution });
+            Assert.Equal("Zoom done", Request("zoom#" + Picture("p.png", 40, 30, ImageFormat.Png) + "#" + _folder + "/d.png#150#150#"));
+            using (var image = Image.FromFile(_folder + "/d.png"))
+                Assert.Equal(150, Math.Round(image.HorizontalResolution));
         }
 
         [Fact]
@@ -174,6 +177,13 @@ namespace com.mivenia.tests
             Assert.Equal("OK#", Request("annotate#" + png + "#" + _folder + "/q.png#Ecke unten#" + font + "#50#0#0#0#0#0#1#9##"));
             Assert.Equal(Color.White.ToArgb(), PixelOf(_folder + "/q.png", 248, 148).ToArgb());
             Assert.Equal(Color.Gray.ToArgb(), PixelOf(_folder + "/q.png", 100, 148).ToArgb());
+
+            // a TIFF of ImageMagick, which libgdiplus cannot write back
+            string tif = Path.Combine(_folder, "c.tif");
+            using (var convert = Process.Start("convert", "-size 300x200 gradient:blue-yellow \"" + tif + "\"")) convert.WaitForExit();
+            Assert.Equal("OK#", Request("annotate#" + tif + "#" + _folder + "/c_text.tif#Urlaub 2020#" + font + "#50#0#0#1#0#0#1#9##"));
+            Assert.Equal(Color.White.ToArgb(), PixelOf(_folder + "/c_text.tif", 298, 198).ToArgb());
+            Assert.True(PixelOf(_folder + "/c_text.tif", 5, 5).B > 200, "the picture is kept");
         }
 
         [Fact]

@@ -51,6 +51,7 @@ namespace com.mivenia.tests
             using (Graphics graphics = Graphics.FromImage(bitmap))
             {
                 graphics.Clear(Color.Teal);
+                graphics.FillRectangle(Brushes.Red, 0, 0, 10, 10);
                 bitmap.Save(file, format);
             }
             if (metadata != null) ExifTool(metadata + " \"" + file + "\"");
@@ -92,6 +93,8 @@ namespace com.mivenia.tests
             string xmp = Picture("x.jpg", ImageFormat.Jpeg, "-XMP-dc:Description=\"Nur XMP\" -XMP-dc:Subject=Berg -XMP-dc:Subject=Tal -XMP-photoshop:City=Wien");
             Assert.Equal("Nur XMP####Berg,Tal########Wien######", Request("getIPTCData#" + xmp + "#"));
             Assert.Equal("##################", Request("getIPTCData#" + Picture("n.png", ImageFormat.Png) + "#"));
+            // a little-endian TIFF, whose IPTC exiftool stores as LONG values
+            Assert.Equal("Überfahrt####Meer##############", Request("getIPTCData#" + Picture("i.tif", ImageFormat.Tiff, "-IPTC:CodedCharacterSet=UTF8 -IPTC:Caption-Abstract=Überfahrt -IPTC:Keywords=Meer") + "#"));
         }
 
         [Fact]
@@ -106,10 +109,14 @@ namespace com.mivenia.tests
             using (var after = new Bitmap(_folder + "/b.jpg"))
                 Assert.True(Enumerable.Range(0, 60).All(x => before.GetPixel(x, 20) == after.GetPixel(x, 20)));
 
-            string tiff = Picture("t.tif", ImageFormat.Tiff);
+            string tiff = Picture("t.tif", ImageFormat.Tiff, "-Orientation#=3");
+            File.Copy(tiff, _folder + "/before.tif");
             Assert.Equal("OK#", Request("writeIPTC#" + tiff + "#" + tiff + "#" + Fields));
             Assert.Equal("Titel", Tag(tiff, "Caption-Abstract"));
             Assert.Equal("60x40", Tag(tiff, "ImageSize"));
+            using (var before = new Bitmap(_folder + "/before.tif"))
+            using (var after = new Bitmap(tiff))
+                Assert.True(new[] { 5, 55 }.All(x => before.GetPixel(x, 5) == after.GetPixel(x, 5)), "the pixels stay as they are stored");
 
             Assert.Equal("OK#", Request("writeIPTC#" + Picture("p.png", ImageFormat.Png) + "#" + _folder + "/q.png#" + Fields));
             Assert.Null(Tag(_folder + "/q.png", "Caption-Abstract"));
@@ -123,6 +130,9 @@ namespace com.mivenia.tests
             Assert.Equal("2020:05:02 12:20:30", Tag(jpeg, "DateTimeOriginal"));
             Assert.Equal("OK#", Request("timeshiftExif#" + jpeg + "#-1#0#0#0#-30#0#"));
             Assert.Equal("2019:05:02 11:50:30", Tag(jpeg, "DateTimeOriginal"));
+            // each amount in its own direction
+            Assert.Equal("OK#", Request("timeshiftExif#" + jpeg + "#0#0#1#-2#0#0#"));
+            Assert.Equal("2019:05:03 09:50:30", Tag(jpeg, "DateTimeOriginal"));
         }
 
         [Fact]

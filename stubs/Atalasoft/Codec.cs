@@ -186,13 +186,70 @@ namespace Atalasoft.Imaging.Codec
 
         public override void Save(Stream stream, AtalaImage image, object progress)
         {
-            image.Bitmap.Save(stream, _format);
+            using (var encoded = new MemoryStream())
+            {
+                image.Bitmap.Save(encoded, _format);
+                byte[] content = encoded.ToArray();
+                if (image.ResolutionSet.HasValue)
+                    content = WithResolution(content, (uint)Math.Round(image.ResolutionSet.Value.X / 0.0254), (uint)Math.Round(image.ResolutionSet.Value.Y / 0.0254));
+                stream.Write(content, 0, content.Length);
+            }
+        }
+
+        /// <summary>
+        /// GDI+ writes no resolution, or 96 dpi: the file with the one set, in pixels per metre,
+        /// for a type that carries one.
+        /// </summary>
+        protected virtual byte[] WithResolution(byte[] content, uint x, uint y)
+        {
+            return content;
         }
     }
 
-    public class PngEncoder : GdiEncoder { public PngEncoder() : base(ImageFormat.Png) { } }
-    public class TiffEncoder : GdiEncoder { public TiffEncoder() : base(ImageFormat.Tiff) { } }
-    public class BmpEncoder : GdiEncoder { public BmpEncoder() : base(ImageFormat.Bmp) { } }
+    public class PngEncoder : GdiEncoder
+    {
+        public PngEncoder() : base(ImageFormat.Png) { }
+
+        /// <summary>
+        /// A pHYs chunk after the signature and the header chunk.
+        /// </summary>
+        protected override byte[] WithResolution(byte[] content, uint x, uint y)
+        {
+            var chunk = new List<byte>(Encoding.ASCII.GetBytes("pHYs"));
+            chunk.AddRange(BitConverter.GetBytes(x).Reverse().Concat(BitConverter.GetBytes(y).Reverse()));
+            chunk.Add(1);
+            var png = new List<byte>(content.Take(33)) { 0, 0, 0, 9 };
+            png.AddRange(chunk.Concat(BitConverter.GetBytes(System.IO.Hashing.Crc32.HashToUInt32(chunk.ToArray())).Reverse()));
+            png.AddRange(content.Skip(33));
+            return png.ToArray();
+        }
+    }
+
+    public class BmpEncoder : GdiEncoder
+    {
+        public BmpEncoder() : base(ImageFormat.Bmp) { }
+
+        protected override byte[] WithResolution(byte[] content, uint x, uint y)
+        {
+            BitConverter.GetBytes(x).CopyTo(content, 38);
+            BitConverter.GetBytes(y).CopyTo(content, 42);
+            return content;
+        }
+    }
+
+    /// <summary>
+    /// libgdiplus fails writing TIFF files, so they go through the TIFF writer of this replacement.
+    /// </summary>
+    public class TiffEncoder : ImageEncoder
+    {
+        public override void Save(Stream stream, AtalaImage image, object progress)
+        {
+            var tiff = new Tiff.TiffFile();
+            tiff.Images.Add(new Tiff.TiffDirectory(image));
+            tiff.Save(stream);
+        }
+    }
+
     public class GifEncoder : GdiEncoder { public GifEncoder() : base(ImageFormat.Gif) { } }
 
     /// <summary>

@@ -311,7 +311,7 @@ namespace Atalasoft.Imaging.Metadata
             {
                 var reader = new TiffReader(content);
                 TiffTag tag = reader.ReadDirectory(reader.FirstDirectory).FirstOrDefault(t => t.ID == (int)TiffTagID.IptcNaa);
-                if (tag != null) block = TiffReader.AsBytes(tag.Data);
+                if (tag != null) block = reader.AsBytes(tag.Data);
             }
             return block == null ? new IptcCollection() : IptcCollection.Parse(block);
         }
@@ -336,7 +336,7 @@ namespace Atalasoft.Imaging.Metadata
             {
                 var reader = new TiffReader(content);
                 TiffTag tag = reader.ReadDirectory(reader.FirstDirectory).FirstOrDefault(t => t.ID == (int)TiffTagID.Xmp);
-                if (tag != null) packet = TiffReader.AsBytes(tag.Data);
+                if (tag != null) packet = reader.AsBytes(tag.Data);
             }
             if (packet == null) return null;
             var document = new XmlDocument();

@@ -28,9 +28,16 @@ namespace Atalasoft.Imaging.Codec.Tiff
             for (int offset = reader.FirstDirectory; offset != 0; offset = reader.NextDirectory(offset), page++)
             {
                 pages.SelectActiveFrame(FrameDimension.Page, page);
-                var directory = new TiffDirectory(AtalaImage.FromBitmap(pages));
+                List<TiffTag> tags = reader.ReadDirectory(offset);
+                var image = AtalaImage.FromBitmap(pages);
+                TiffTag orientation = tags.FirstOrDefault(t => t.ID == (int)TiffTagID.Orientation);
+                // libgdiplus mirrors a page by its orientation (2 to 8), but does not transpose it:
+                // mirrored back, the page keeps its pixels as they are stored, with its tag.
+                int mirror = orientation == null ? 0 : (Convert.ToInt32(orientation.Data) + 3) % 4;
+                if (mirror > 0) Mirror(image.Bitmap, mirror < 3, mirror > 1);
+                var directory = new TiffDirectory(image);
                 var exif = new ExifCollection();
-                foreach (TiffTag tag in reader.ReadDirectory(offset))
+                foreach (TiffTag tag in tags)
                 {
                     if (tag.ID == (int)TiffTagID.ExifIfd || tag.ID == (int)TiffTagID.GpsIfd)
                     {
@@ -46,6 +53,22 @@ namespace Atalasoft.Imaging.Codec.Tiff
                 directory.ExifTags = exif.Any() ? exif : null;
                 _images.Add(directory);
             }
+        }
+
+        /// <summary>
+        /// Mirrors the picture left to right and, or, top to bottom.
+        /// </summary>
+        private static void Mirror(Bitmap page, bool leftRight, bool topBottom)
+        {
+            int width = page.Width, height = page.Height;
+            BitmapData data = page.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            var pixels = new int[width * height];
+            var mirrored = new int[pixels.Length];
+            System.Runtime.InteropServices.Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
+            for (int i = 0; i < pixels.Length; i++)
+                mirrored[(topBottom ? height - 1 - i / width : i / width) * width + (leftRight ? width - 1 - i % width : i % width)] = pixels[i];
+            System.Runtime.InteropServices.Marshal.Copy(mirrored, 0, data.Scan0, pixels.Length);
+            page.UnlockBits(data);
         }
 
         public void Save(string file)
@@ -107,6 +130,12 @@ namespace Atalasoft.Imaging.Codec.Tiff
                 new TiffTag((int)TiffTagID.RowsPerStrip, (uint)height, TiffTagDataType.Long),
                 new TiffTag((int)TiffTagID.PlanarConfiguration, (ushort)1, TiffTagDataType.Short)
             };
+            if (_image.ResolutionSet.HasValue)
+            {
+                tags.Add(new TiffTag((int)TiffTagID.XResolution, new Rational((long)Math.Round(_image.ResolutionSet.Value.X), 1), TiffTagDataType.Rational));
+                tags.Add(new TiffTag((int)TiffTagID.YResolution, new Rational((long)Math.Round(_image.ResolutionSet.Value.Y), 1), TiffTagDataType.Rational));
+                tags.Add(new TiffTag((int)TiffTagID.ResolutionUnit, (ushort)2, TiffTagDataType.Short));
+            }
             tags.AddRange(_tags.Where(t => !TiffWriter.Structural.Contains(t.ID)));
             if (ExifTags != null)
                 tags.AddRange(ExifTags.Where(t => t.Ifd == ExifTagIfd.PrimaryIfd && tags.All(o => o.ID != t.ID)));
@@ -191,9 +220,12 @@ namespace Atalasoft.Imaging.Metadata
             return array;
         }
 
-        internal static byte[] AsBytes(object data)
+        /// <summary>
+        /// The bytes of a tag's value as the file holds them, also when it is stored as LONG values.
+        /// </summary>
+        internal byte[] AsBytes(object data)
         {
-            return data as byte[] ?? (data is uint[] ? ((uint[])data).SelectMany(v => BitConverter.GetBytes(v).Reverse()).ToArray() : new[] { Convert.ToByte(data) });
+            return data as byte[] ?? (data is uint[] ? ((uint[])data).SelectMany(v => _bigEndian ? BitConverter.GetBytes(v).Reverse() : BitConverter.GetBytes(v)).ToArray() : new[] { Convert.ToByte(data) });
         }
     }
 

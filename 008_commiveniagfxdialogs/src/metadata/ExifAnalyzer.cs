@@ -101,13 +101,17 @@ namespace com.mivenia.metadata
 
         /// <summary>
         /// Shifts the dates and times of the picture in its file by the amounts given; negative
-        /// amounts shift back.
+        /// amounts shift back, the others forward.
         /// </summary>
         public void TimeShift(int years, int months, int days, int hours, int minutes, int seconds)
         {
             int[] amounts = { years, months, days, hours, minutes, seconds };
-            string shift = string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2} {3}:{4}:{5}", amounts.Select(Math.Abs).Cast<object>().ToArray());
-            ExifTool("-overwrite_original \"-AllDates" + (amounts.Any(a => a < 0) ? "-=" : "+=") + shift + "\" \"" + _file + "\"");
+            // exiftool takes one direction for a whole shift, so the two directions are two shifts
+            foreach (int sign in new[] { 1, -1 }.Where(sign => amounts.Any(a => a * sign > 0)))
+            {
+                string shift = string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2} {3}:{4}:{5}", amounts.Select(a => Math.Max(a * sign, 0)).Cast<object>().ToArray());
+                ExifTool("-overwrite_original \"-AllDates" + (sign > 0 ? "+=" : "-=") + shift + "\" \"" + _file + "\"");
+            }
         }
 
         private static string ExifTool(string arguments)
