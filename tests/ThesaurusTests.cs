@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using com.mivenia.framework.common.ui.XMessageBox;
 using com.mivenia.stubs;
 using com.mivenia.thesaurus.dialogs;
 using Xunit;
@@ -133,6 +134,30 @@ namespace com.mivenia.tests
                 Click("BtnWeiterClick");
             Assert.Equal(new[] { "Bayern,Deutschland", "Berlin,Deutschland", "Deutschland,Europa", "Europa,", "Familie,", "Frankreich,Urlaub", "Urlaub," },
                          QueryConsoleTests.Sql("SELECT k.name, IFNULL(p.name, '') FROM kategorie k LEFT JOIN kategorie p ON p.id = k.idparent ORDER BY k.name"));
+        }
+
+        [Fact]
+        public void AMessageSuppressedInOneWindowStaysSuppressedInTheNext()
+        {
+            using (Answer(dialog => { Controls<CheckBox>(dialog).Single().Checked = true; Controls<Button>(dialog).Single(b => b.Text == "Nein").PerformClick(); }))
+                Click("BtnBaumUmstrukturierenClick");
+            _window.Close();
+            XMessageBox.LoadSuppressedMessages(Path.Combine(Clips.NewFolder(), "keine"));
+            var next = new DlgThesaurus();
+            try
+            {
+                next.Show();
+                // were it shown, it would be answered Yes, and the tree restructured
+                using (Answer("Ja"))
+                    typeof(DlgThesaurus).GetMethod("BtnBaumUmstrukturierenClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(next, new object[] { next, EventArgs.Empty });
+                Assert.False(ElbeLioWindowTests.Field<Button>(next, "_btnWeiter").Enabled);
+            }
+            finally
+            {
+                next.Dispose();
+                File.Delete(com.mivenia.framework.common.Io.GetFileNameInMiveniaDocuments("miveniaThesaurusSuppressedMessages"));
+                XMessageBox.LoadSuppressedMessages(Path.Combine(Clips.NewFolder(), "keine"));
+            }
         }
 
         [Fact]

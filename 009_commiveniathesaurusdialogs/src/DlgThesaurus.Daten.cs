@@ -8,6 +8,7 @@ namespace com.mivenia.thesaurus.dialogs
     using System.Text;
     using System.Windows.Forms;
 
+    using com.mivenia.framework.common;
     using com.mivenia.framework.common.logging;
     using com.mivenia.framework.common.ui.XMessageBox;
     using com.mivenia.thesaurusCore.code;
@@ -20,6 +21,7 @@ namespace com.mivenia.thesaurus.dialogs
     public partial class DlgThesaurus
     {
         private static readonly ILog Logger = LogManager.GetLogger(typeof(DlgThesaurus));
+        private const string FileNameSuppressedMessages = "miveniaThesaurusSuppressedMessages";
 
         private readonly StrukturServerClient _server = new StrukturServerClient();
         private List<StrukturDefinition> _definitionen = new List<StrukturDefinition>();
@@ -36,6 +38,7 @@ namespace com.mivenia.thesaurus.dialogs
             LogManager.HealthChanged += LogManagerOnHealthChanged;
             LogManager.TraceEnabledChanged += LogManagerTraceEnabledChanged;
             LogManagerTraceEnabledChanged(LogManager.IsTraceEnabled, false, false);
+            XMessageBox.LoadSuppressedMessages(Io.GetFileNameInMiveniaDocuments(FileNameSuppressedMessages));
             try
             {
                 GetStrukturDefinitionenFromServer();
@@ -269,6 +272,20 @@ namespace com.mivenia.thesaurus.dialogs
         {
             LogManager.HealthChanged -= LogManagerOnHealthChanged;
             LogManager.TraceEnabledChanged -= LogManagerTraceEnabledChanged;
+            string fileSuppressedMessages = Io.GetFileNameInMiveniaDocuments(FileNameSuppressedMessages);
+            try
+            {
+                // a read-only file would make storing fail
+                if (File.Exists(fileSuppressedMessages))
+                    File.SetAttributes(fileSuppressedMessages, FileAttributes.Normal);
+                XMessageBox.StoreSuppressedMessages(fileSuppressedMessages);
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show("Die Einstellungen der ausgeblendeten Meldungen konnten nicht gespeichert werden." + Environment.NewLine +
+                    "Beim Schreibzugriff auf die Datei " + fileSuppressedMessages + Environment.NewLine + "kam es zu folgendem Fehler:" + Environment.NewLine +
+                    exception.Message, "Konfigurierbare Meldungen", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
             base.OnFormClosed(e);
         }
     }
