@@ -289,6 +289,54 @@ namespace com.mivenia.tests
                 Assert.True(File.Exists(Path.Combine(_p2, file)), file);
                 Assert.False(File.Exists(Path.Combine(_p1, file)), file);
             }
+
+            // the extra files of the moved RAW file are found beside it, though the database names their old place
+            Check();
+            Assert.DoesNotContain(Path.Combine(_p2, "raw", "B5_entwickelt.jpg"), Items(Field<CheckedListBox>("chkLstUeberfluessige")));
+            Assert.Equal(new[] { "B3" }, Items(Field<ListBox>("_lstDoppelte")));
+            string second = Path.Combine(_folder, "kopie2");
+            Directory.CreateDirectory(second);
+            Field<TextBox>("txtDestinationFolder").Text = second;
+            Click("BtnCopyMarkedClick");
+            WaitFor("_threadMove");
+            Assert.True(File.Exists(Path.Combine(second, "raw", "B5.xmp")) && File.Exists(Path.Combine(second, "raw", "B5_entwickelt.jpg")));
+        }
+
+        [Fact]
+        public void MarkedObjectsMoveFromANewWindowAndThoseInTheTargetFolderStay()
+        {
+            QueryConsoleTests.Sql("INSERT INTO markierung (iduser, idbild) SELECT id, 6 FROM benutzer WHERE login = 'anna'");
+            Field<ComboBox>("comboDirectoires").SelectedItem = _p1;
+            Click("BtnMoveMarkedClick");
+            WaitFor("_threadMove");
+            foreach (string file in new[] { "B1.jpg", "tB1.jpg", "B5.jpg", "raw/B5.CR2", "raw/B5_entwickelt.jpg", "B6.jpg", "special/B6.mp4" })
+            {
+                Assert.True(File.Exists(Path.Combine(_p1, file)), file);
+            }
+            Assert.False(File.Exists(Path.Combine(_p2, "B6.jpg")));
+        }
+
+        [Fact]
+        public void MarkedObjectsMoveFromTheFoldersAsBalancingLeftThem()
+        {
+            Check();
+            // removing p1 balances all its objects into p2
+            File.Delete(Path.Combine(_p1, "tB4.jpg"));
+            Field<ListBox>("lstPathes").SelectedItem = _p1;
+            using (AnswerAll("Ja"))
+            {
+                Click("BtnDeletePathClick");
+                WaitFor("_threadOptimize");
+                WaitFor("_threadCount");
+            }
+            Field<ComboBox>("comboDirectoires").SelectedItem = _p2;
+            Click("BtnMoveMarkedClick");
+            WaitFor("_threadMove");
+            foreach (string file in new[] { "B1.jpg", "tB1.jpg", "B5.jpg", "tB5.jpg", "raw/B5.CR2", "raw/B5_entwickelt.jpg" })
+            {
+                Assert.True(File.Exists(Path.Combine(_p2, file)), file);
+            }
+            Assert.Empty(Directory.GetFiles(_p2, "*_1.*", SearchOption.AllDirectories));
         }
 
         [Fact]

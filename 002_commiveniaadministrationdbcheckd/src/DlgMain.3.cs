@@ -563,7 +563,9 @@ namespace com.mivenia.administration.dbcheck.dialogs
 							if (filename != null)
 							{
 								returnValue = Path.Combine(actualDestination, filename);
-								DiskInspector.MoveFile(source, returnValue);
+								// an object that lies in the target folder already stays as it is
+								if (Path.GetFullPath(returnValue) != Path.GetFullPath(source))
+									DiskInspector.MoveFile(source, returnValue);
 							}
 						}
 					}

@@ -592,6 +592,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 }
                 btnDeletePath.Enabled = lstPathes.Items.Count > 1;
                 StoreDbDirectories();
+                _dbDirectoriesChanged = true;
                 HideProgress();
                 RefreshFolderView();
             }

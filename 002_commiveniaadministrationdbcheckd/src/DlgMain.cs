@@ -194,8 +194,15 @@ namespace com.mivenia.administration.dbcheck.dialogs
         {
             using (LogManager.GetTracer(Logger))
             {
-                // The first call, with true, only fills the byte totals. The second call at line
-                // 214, with false, performs the transfer. Both must get the same destination and
+                // The marked objects are looked up in the folders as they are now: without a
+                // check, or after the folders changed since, they are read first.
+                if (!_resultsAvailable || _dbDirectoriesChanged)
+                {
+                    GetFilesInFileSystem(sender, e);
+                    _dbDirectoriesChanged = false;
+                }
+                // The first call, with true, only fills the byte totals. The second call below,
+                // with false, performs the transfer. Both must get the same destination and
                 // mode, otherwise the space check does not match what is actually written.
                 TransferMarkedFiles(_destinationPathForCopyOrMove, true, _tranferModeCopyFiles, ref _bytesTotalForCopyOrMove, ref _bytesToMove);
                 if (_tranferModeCopyFiles)

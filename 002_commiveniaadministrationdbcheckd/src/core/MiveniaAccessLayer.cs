@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using MySqlConnector;
 
 namespace com.mivenia.administration.core
@@ -98,11 +99,15 @@ namespace com.mivenia.administration.core
 
         /// <summary>
         /// The extra files of a RAW file (given by name or path): the sidecar and, when nImages is
-        /// more than 1, the converted picture. False when it has none.
+        /// more than 1, the converted picture. False when it has none. They lie beside the RAW
+        /// file, which may have moved since they were stored: a RAW file given by name is looked
+        /// for in the raw folders of the picture folders.
         /// </summary>
         public static bool GetZusatzdateien(string rawFile, ref int nImages, ref string sidecarPath, ref string extraImagePath)
         {
             List<string> dateien = Lese("SELECT z.pfad FROM zusatzdatei z JOIN bild b ON b.id = z.idbild WHERE b.datei = @wert ORDER BY z.id", Path.GetFileName(rawFile));
+            string raw = Path.IsPathRooted(rawFile) ? rawFile : GetBildverzeichnisse().Select(v => Path.Combine(v, "raw", rawFile)).FirstOrDefault(File.Exists);
+            if (raw != null) dateien = dateien.Select(d => Path.Combine(Path.GetDirectoryName(raw), Path.GetFileName(d))).ToList();
             nImages = dateien.Count;
             if (dateien.Count == 0) return false;
             sidecarPath = dateien[0];
