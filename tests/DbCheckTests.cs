@@ -200,6 +200,7 @@ namespace com.mivenia.tests
         [Fact]
         public void FilesInTheWrongFolderAreCheckedByPrefixAndMovedBesideTheirPicture()
         {
+            File.Move(Path.Combine(_p1, "tB1.jpg"), Path.Combine(_p2, "tB1.jpg"));
             Check();
             var wrong = Field<CheckedListBox>("chkListWrongFolder");
             Field<TextBox>("txtPrefix").Text = Path.Combine(_p2, "x");
@@ -208,11 +209,19 @@ namespace com.mivenia.tests
             Field<TextBox>("txtPrefix").Text = _p1;
             Click("BtnSelectAllFalschesVerzeichnisClick");
             Assert.Single(wrong.CheckedItems);
+            Select(wrong, Path.Combine(_p2, "tB1.jpg"));
             Select(wrong, Path.Combine(_p1, "tB4.jpg"));
             Assert.Contains("Dateigröße: ", Field<Label>("lblDateiAttributeFV").Text);
             using (Answer("Ja")) Click("BtnMoveSelectedFalschesVerzeichnisClick");
-            Assert.True(File.Exists(Path.Combine(_p2, "tB4.jpg")));
+            Assert.True(File.Exists(Path.Combine(_p2, "tB4.jpg")) && File.Exists(Path.Combine(_p1, "tB1.jpg")));
             Assert.Empty(Items(wrong));
+
+            // the marked transfer without a new check finds the thumbnail where it was put
+            Field<ComboBox>("comboDirectoires").SelectedItem = _p1;
+            Click("BtnMoveMarkedClick");
+            WaitFor("_threadMove");
+            Assert.True(File.Exists(Path.Combine(_p1, "tB1.jpg")));
+            Assert.Empty(Directory.GetFiles(_p1, "*_1.*", SearchOption.AllDirectories));
         }
 
         [Fact]

@@ -262,6 +262,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 						{
 							chkListWrongFolder.SelectedIndexChanged += ChkListWrongFolderSelectedIndexChanged;
 						}
+						_dbDirectoriesChanged = true;
 						
 					}
 					
@@ -309,6 +310,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 						{
 							chkListWrongFolder.SelectedIndexChanged += ChkListWrongFolderSelectedIndexChanged;
 						}
+						_dbDirectoriesChanged = true;
 					}
 				}
 				FillLists();
