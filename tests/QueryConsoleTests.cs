@@ -192,6 +192,10 @@ namespace com.mivenia.tests
             // keywords inside literals are not upper-cased
             Query("--pqlString", Urlaubsbilder + "'Haus and Hof'", "--keepAfter");
             Assert.Equal(new[] { "4" }, Marked());
+
+            // a WHERE condition of one word
+            Query("--pqlString", "select BildID from bild where BildID=2", "--keepAfter");
+            Assert.Equal(new[] { "2" }, Marked());
         }
 
         [Fact]

@@ -196,6 +196,11 @@ namespace com.mivenia.query.main
                             {
                                 zeile = zeile.Trim();
                                 string[] werte = zeile.Split(';');
+                                if (werte.Length < 2)
+                                {
+                                    ShowError("Die Zeile " + curQueryNr + " der PQL-Datei " + name + " enthält keine Abfrage.");
+                                    return false;
+                                }
 
                                 _geleseneSqlAbfrageInRohformat = UnFlatString(werte[1]);
 
@@ -280,7 +285,7 @@ namespace com.mivenia.query.main
                     anfrage = "INSERT INTO T_MARKIERUNG SELECT ";
                 }
 
-                var anzahl = where.Substring(where.LastIndexOf(' '));
+                var anzahl = where.Substring(where.LastIndexOf(' ') + 1);
 
                 if (where.ToUpper().Contains("XLOGASC ") || where.ToUpper().Contains("XLOGDESC "))
                 {
