@@ -137,9 +137,10 @@ namespace com.mivenia.tests
         [Fact]
         public void CheckFindsEveryCaseAndCancelReturnsToTheAnalysis()
         {
+            File.WriteAllText(Path.Combine(_p2, ".notiz"), "");
             Check();
             Assert.Equal(new[] { "B2", "B7.NEF" }, Items(Field<CheckedListBox>("chkLstFehlende")));
-            Assert.Equal(new[] { "p1/fremd.jpg", "p2/privat" }, Items(Field<CheckedListBox>("chkLstUeberfluessige")).Select(Relative).OrderBy(p => p));
+            Assert.Equal(new[] { "p1/fremd.jpg", "p2/.notiz", "p2/privat" }, Items(Field<CheckedListBox>("chkLstUeberfluessige")).Select(Relative).OrderBy(p => p, StringComparer.Ordinal));
             Assert.Equal(new[] { "p1/tB4.jpg" }, Items(Field<CheckedListBox>("chkListWrongFolder")).Select(Relative));
             Assert.Equal(new[] { "B3" }, Items(Field<ListBox>("_lstDoppelte")));
             Assert.Same(Field<TabPage>("tabPageErgebnis"), Field<TabControl>("tabAnalysis").SelectedTab);
@@ -149,6 +150,27 @@ namespace com.mivenia.tests
             WaitFor("_threadCheck");
             Assert.Same(Field<TabPage>("tabPageAnalyse"), Field<TabControl>("tabAnalysis").SelectedTab);
             Assert.True(Field<Button>("btnPruefen").Enabled);
+        }
+
+        [Fact]
+        public void ACheckThatFailsEndsWithErrors()
+        {
+            // the database fails while the check reads the extra files of the RAW files
+            QueryConsoleTests.Sql("RENAME TABLE zusatzdatei TO zusatzdatei_weg");
+            string message = null;
+            try
+            {
+                using (Answer(dialog => { message = Controls<Label>(dialog).First().Text; Controls<Button>(dialog).Single(b => b.Text == "OK").PerformClick(); }))
+                {
+                    Click("BtnPruefenClick");
+                    WaitFor("_threadCheck");
+                }
+            }
+            finally
+            {
+                QueryConsoleTests.Sql("RENAME TABLE zusatzdatei_weg TO zusatzdatei");
+            }
+            Assert.Contains("mit Fehlern", message);
         }
 
         [Fact]
@@ -368,6 +390,12 @@ namespace com.mivenia.tests
             DiskInspector.MoveFile(Path.Combine(_folder, "a.jpg"), Path.Combine(target, "a.jpg"));
             Assert.Equal("alt", File.ReadAllText(Path.Combine(target, "a_1.jpg")));
             Assert.Equal("neu!", File.ReadAllText(Path.Combine(target, "a.jpg")));
+
+            // a file of 4 GB and 3 bytes is not the same as one of 3 bytes
+            using (var big = File.Create(Path.Combine(_folder, "b.mp4"))) big.SetLength((4L << 30) + 3);
+            File.WriteAllText(Path.Combine(target, "b.mp4"), "alt");
+            DiskInspector.MoveFile(Path.Combine(_folder, "b.mp4"), Path.Combine(target, "b.mp4"));
+            Assert.Equal("alt", File.ReadAllText(Path.Combine(target, "b_1.mp4")));
         }
     }
 }

@@ -221,8 +221,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 if (File.Exists(destination))
                 {
                     File.SetAttributes(destination, FileAttributes.Normal);
-                    // Only the size is compared; GetFileSize returns 0 for a missing file and
-                    // truncates to int.
+                    // Only the size is compared; GetFileSize returns 0 for a missing file.
                     if (GetFileSize(destination) == GetFileSize(source))
                     {
                         Logger.Info("Zieldatei existiert bereits, wird gelöscht: " + destination);
@@ -457,13 +456,12 @@ namespace com.mivenia.administration.dbcheck.dialogs
         /// </summary>
         /// <param name="path"></param>
         /// <returns></returns>
-        public static int GetFileSize(string path)
+        public static long GetFileSize(string path)
         {
             if (!String.IsNullOrEmpty(path) && File.Exists(path))
             {
                 FileInfo f = new FileInfo(path);
-                // Cast to int: files of 2 GB or more overflow and give a wrong or negative size.
-                return (int)f.Length;
+                return f.Length;
             }
 
             return 0;
@@ -476,7 +474,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
         /// <param name="source"></param>
         /// <param name="destination"></param>
         /// <returns></returns>
-        public static int GetFileSizeForMove(string source, string destination)
+        public static long GetFileSizeForMove(string source, string destination)
         {
             // A cross-drive move deletes the source after copying, so it is counted as 0 here;
             // only a same-drive move reports the source size.

@@ -28,7 +28,8 @@ namespace com.mivenia.administration.dbcheck.dialogs
         private readonly ToolTip _toolTip = new ToolTip();
         /// <summary>
         /// Tracks the picked paths only to reject duplicates; SelectedPath reads the text box, so
-        /// text typed by hand is returned too but never added here.
+        /// text typed by hand is returned too but never added here, and paths deleted by hand
+        /// leave it.
         /// </summary>
         private readonly List<String> _lstPathes = new List<String>();
         private static readonly ILog Logger = LogManager.GetLogger(typeof(DlgEnterBildverzeichnis));
@@ -79,6 +80,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 // OK and Clear share one rule: enabled only while the text box is not empty.
                 btnClearAll.Enabled = !String.IsNullOrEmpty(txtVerzeichnis.Text);
                 btnOK.Enabled = btnClearAll.Enabled;
+                _lstPathes.RemoveAll(p => Array.IndexOf(txtVerzeichnis.Text.Split(';'), p) < 0);
             }
         }
 
@@ -154,6 +156,11 @@ namespace com.mivenia.administration.dbcheck.dialogs
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                _toolTip.Dispose();
+                _folderBrowserDialog.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -52,8 +52,8 @@ namespace com.mivenia.administration.dbcheck.dialogs
 
 							// Names are collected here and removed from the lists only after the
 							// move loop, because CheckedItems must not change while it is being
-							// enumerated. If any move throws, the second loop is skipped and no
-							// name is removed, even for entries that were already moved.
+							// enumerated. If a move throws, the entries moved before it are still
+							// removed.
 							var lstToRemoveFilenanes = new List<string>();
 
 							try
@@ -88,16 +88,6 @@ namespace com.mivenia.administration.dbcheck.dialogs
 									}
 									lstToRemoveFilenanes.Add(filename);
 								}
-
-								foreach (string filename in lstToRemoveFilenanes)
-								{
-									_lstUnknownFiles.Remove(filename);
-									_lstDoppelte.Items.Remove(filename);
-									if (chkDuplikate.Items.Contains(filename))
-									{
-										chkDuplikate.Items.Remove(filename);
-									}
-								}
 							}
 							catch (Exception exception)
 							{
@@ -108,6 +98,18 @@ namespace com.mivenia.administration.dbcheck.dialogs
 									Resources.
 									DlgMain_BtnMoveSelectedUeberfluessigeClick_Verschieben_überflüssiger_Dateien,
 									false);
+							}
+							finally
+							{
+								foreach (string filename in lstToRemoveFilenanes)
+								{
+									_lstUnknownFiles.Remove(filename);
+									RemoveDoppelteDatei(filename);
+									if (chkDuplikate.Items.Contains(filename))
+									{
+										chkDuplikate.Items.Remove(filename);
+									}
+								}
 							}
 						}
 					}
@@ -477,12 +479,12 @@ namespace com.mivenia.administration.dbcheck.dialogs
 				int anzahlPfade = lstPathes.Items.Count;
 				long maxAnzahl = _allFilesystemsAreNtfs ? MaxCountObjectsNtfs : 30000;
 				// Distribution is only offered for an unmarked path when at least one other path
-				// remains and the average per path stays below the file-system limit. A path
+				// remains and the average per remaining path stays below the file-system limit. A path
 				// already carrying the to-delete marker never reaches this branch.
 				if (selectedPathItemToDelete != null
 					&& !selectedPathItemToDelete.StartsWith(ToDeleteMarker)
 					&& lstPathes.Items.Count > 1
-					&& (_anzahlObjekte/anzahlPfade) - 1 < maxAnzahl)
+					&& _anzahlObjekte/(anzahlPfade - 1) < maxAnzahl)
 				{
 					int totalFreeSpace = GetGigaByteFreeOnDbPathes();
 					int capacityOnSelectedPath =
@@ -563,6 +565,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 		{
 			using (LogManager.GetTracer(Logger))
 			{
+				if (_lstDoppelte.SelectedItem == null) return;
 				var filename = _lstDoppelte.SelectedItem.ToString();
 				string pathlist = _mapPathDoppelte[filename];
 				// The value holds every path of one duplicate name, separated by '#'. Each path

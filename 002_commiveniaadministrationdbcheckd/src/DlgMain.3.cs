@@ -80,7 +80,8 @@ namespace com.mivenia.administration.dbcheck.dialogs
 					string insertDate = "";
               
 					// A return value of 0 means success; only then are the database details filled
-					// in, otherwise the label keeps its previous text.
+					// in, otherwise the label stays empty.
+					lblDatenbankInfosFV.Text = "";
 					if (MiveniaAccessLayer.GetImgAttr(strFile, ref tags, ref categories, ref places, ref persons, ref imgDate, ref description, ref langDesc, ref crs1, ref crs2, ref crs3, ref crs4, ref bitsPerSample, ref samplesPerPixel, ref create, ref stui, ref exif1, ref exif2, ref exif3, ref subDate, ref revDate, ref iptcDate, ref iptcTime, ref OrigDate, ref OrigTime, ref digDate, ref digTime, ref author, ref pix, ref imgWidth, ref imgHeight, ref size, ref step, ref access, ref rating, ref readOnly, ref flag, ref orig, ref dig, ref sub, ref insertDate) == 0)
 					{
 						lblDatenbankInfosFV.Text = CvtAusgabe(Resources.Schlagworte, tags) + CvtAusgabe(Resources.Kategorien, categories) + CvtAusgabe(Resources.Orte, places) + CvtAusgabe(Resources.Personen, persons) + CvtAusgabe(Resources.Beschreibung, description) + CvtAusgabe(Resources.Einfügedatum, insertDate) + CvtAusgabe(Resources.Bilddatum, imgDate);
@@ -574,6 +575,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 					catch (Exception ex)
 					{
 						Logger.Error("Problem beim Dateizugriff: " + ex.Message);
+						returnValue = "";
 					}
 				}
 				

@@ -262,9 +262,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 Suspender.EndSuspension();
                 HideProgress();
                 // Found files are removed from the lists here, after the worker is done, rather
-                // than while ImportFromExistingPath enumerates chkLstFehlende.Items. Removing an
-                // item that is already gone has no effect, so a file recovered from two backup
-                // paths is harmless.
+                // than while ImportFromExistingPath enumerates chkLstFehlende.Items.
                 foreach (string correctedFile in _correctedFiles)
                 {
                     chkLstFehlende.Items.Remove(correctedFile);
@@ -297,9 +295,8 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 {
                     if (_backupAnalysis)
                     {
-                        // In backup analysis the paths are ';'-separated and searched in order. An
-                        // earlier path may already supply a file, and a later path then copies it
-                        // again over the same destination.
+                        // In backup analysis the paths are ';'-separated and searched in order; a
+                        // file found in an earlier path is not copied again.
                         var pathes = _alternatePathes.Split(';');
                         foreach (var path in pathes)
                             ImportFromExistingPath(path, max);
@@ -327,7 +324,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
             {
                 string source;
                 string destination;
-                if (CheckAlternatePath(existingFile, newPath, out source, out destination))
+                if (!_correctedFiles.Contains(existingFile) && CheckAlternatePath(existingFile, newPath, out source, out destination))
                 {
                     n++;
                     SetStep(n, nMaxAnzahlZeilen);
@@ -353,6 +350,11 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 // treated as available.
                 _resultsAvailable = true;
                 HideProgress();
+                if (e.Error != null)
+                {
+                    Logger.Error("Pruefung abgebrochen: " + e.Error);
+                    _fehlerAufgetreten = true;
+                }
                 if (!_verarbeitungAbgebrochen)
                 {
                     if (_fehlerAufgetreten)
@@ -608,9 +610,9 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 {
                     sFileNameKey = DiskInspector.GetFileNameWithoutExtension(s);
                     // A lowercase 't' at the start of a disk name is dropped before the lookup, so
-                    // "t1234.jpg" is matched against the DB key "1234". This indexes the first
-                    // character, so the name without extension must not be empty.
-                    if (sFileNameKey[0] == 't')
+                    // "t1234.jpg" is matched against the DB key "1234". A name such as ".hidden"
+                    // has an empty key.
+                    if (sFileNameKey.Length > 0 && sFileNameKey[0] == 't')
                     {
                         sFileNameKey = sFileNameKey.Substring(1);
                     }
@@ -887,20 +889,22 @@ namespace com.mivenia.administration.dbcheck.dialogs
 
                                 lstDeletedList.Add(item);
                             }
-                            // The lists are cleaned only after the loop completes. An exception in
-                            // the delete loop skips this step, and FillLists then rebuilds the
-                            // view.
-                            foreach (String sPathFileDeleted in lstDeletedList)
-                            {
-                                _lstUnknownFiles.Remove(sPathFileDeleted);
-                                _lstDoppelte.Items.Remove(sPathFileDeleted);
-                                if (chkDuplikate.Items.Contains(sPathFileDeleted))
-                                    chkDuplikate.Items.Remove(sPathFileDeleted);
-                            }
                         }
                         catch (Exception exc)
                         {
                             XMessageBox.Show("Beim Löschen ist ein Fehler aufgetreten: " + Environment.NewLine + exc.Message, "Löschen überflüssiger Dateien", false);
+                        }
+                        finally
+                        {
+                            // The lists are cleaned after the delete loop, also of the files
+                            // deleted before an error, and FillLists then rebuilds the view.
+                            foreach (String sPathFileDeleted in lstDeletedList)
+                            {
+                                _lstUnknownFiles.Remove(sPathFileDeleted);
+                                RemoveDoppelteDatei(sPathFileDeleted);
+                                if (chkDuplikate.Items.Contains(sPathFileDeleted))
+                                    chkDuplikate.Items.Remove(sPathFileDeleted);
+                            }
                         }
                     }
                     FillLists();
