@@ -95,6 +95,12 @@ namespace com.mivenia.tests
         /// <summary>
         /// The next dialog that opens gets this done to it, for instance a click on its answer.
         /// </summary>
+        private static void Mouse(Control control, string handler, int x)
+        {
+            typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, 5, 0) });
+        }
+
         internal static IDisposable Answer(Action<Form> answer)
         {
             var main = Application.OpenForms.Cast<Form>().ToList();
@@ -238,6 +244,13 @@ namespace com.mivenia.tests
             Click("AnfangUndEndeAbschneidenToolStripMenuItemClick");
             slider.SelectedMinimum = slider.Maximum / 4;
             slider.SelectedMaximum = slider.Maximum * 3 / 4;
+            // a click nearer the value than the selection takes the nearer end, a drag stops it at the other
+            Mouse(slider, "OnMouseDown", slider.Width / 10);
+            Assert.Equal(slider.Width / 10 * slider.Maximum / slider.Width, slider.SelectedMinimum);
+            Assert.Equal(slider.Maximum * 3 / 4, slider.SelectedMaximum);
+            Mouse(slider, "OnMouseMove", slider.Width * 9 / 10);
+            Assert.Equal(slider.Maximum * 3 / 4, slider.SelectedMinimum);
+            slider.SelectedMinimum = slider.Maximum / 4;
             Answer("Ja");
             Click("SchneidenToolStripMenuItemClick");
             WaitForOperation();
@@ -345,7 +358,7 @@ namespace com.mivenia.tests
         [Fact]
         public void PlayingStartsThePlayerOfTheSettingsWithTheVideo()
         {
-            var video = Clips.Make(_folder, "spielen.mp4");
+            var video = Clips.Make(_folder, "spielen im urlaub.mp4");
             var played = Path.Combine(_folder, "gespielt.txt");
             var player = Path.Combine(_folder, "player.sh");
             File.WriteAllText(player, "#!/bin/sh\necho \"$1\" > " + played + "\n");

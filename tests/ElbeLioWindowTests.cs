@@ -59,6 +59,28 @@ namespace com.mivenia.tests
                 window.Close();
             }
             ElbeLioJobsTests.ForgetWindows();
+            Assert.False(File.Exists(Path.ChangeExtension(video, ".err")));
+        }
+
+        [Fact]
+        public void TheProgramOpensAVideoWhosePathHasASpace()
+        {
+            var video = Clips.Make(Clips.NewFolder(), "mein urlaub.mp4");
+            string status = null;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                var window = Application.OpenForms.OfType<DlgVideoconverterMain>().FirstOrDefault();
+                if (window == null) return;
+                timer.Dispose();
+                status = Field<ToolStripStatusLabel>(window, "_sbFilm").Text;
+                window.Close();
+            };
+            timer.Start();
+            typeof(DlgVideoconverterMain).Assembly.GetType("com.mivenia.video.main.Program")
+                .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new[] { video } });
+            ElbeLioJobsTests.ForgetWindows();
+            Assert.Equal("mein urlaub.mp4 - 2 Sek", status);
         }
 
         [Fact]

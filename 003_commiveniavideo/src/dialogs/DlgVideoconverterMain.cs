@@ -171,7 +171,7 @@ namespace com.mivenia.video.dialogs
 				// file left by an earlier one, so the last matching block decides.
 				// _operationsAllowed is false while no video is open or a background operation is
 				// still running.
-				if (_operationsAllowed == false)
+				if (_operationsAllowed == false && _applicationMode != ApplicationMode.Standard)
 				{
 					SaveErrorFile("Abbruch ohne Operation.");
 					Environment.ExitCode = 1;
@@ -191,7 +191,7 @@ namespace com.mivenia.video.dialogs
 					Environment.ExitCode = 0;
 				}
 
-				if (_silentGrep == false)
+				if (_silentGrep == false && _applicationMode != ApplicationMode.Standard)
 				{
 					SaveErrorFile("Abbruch ohne Operation.");
 					Environment.ExitCode = 1;
@@ -1765,7 +1765,7 @@ namespace com.mivenia.video.dialogs
 					ShowProgramMessage("Film wurde geteilt in " + Path.GetFileName(filenamePart1) + " und " + Path.GetFileName(filenamePart2), InfoEntry.Info);
 				}
 
-				FinishConformToMode(false, string.Empty);
+				FinishConformToMode(_videoConverterOperations.ErrorOccured, _videoConverterOperations.ErrorMessage);
 				_videoConverter.ReOpen();
 			}
 		}
@@ -1799,7 +1799,7 @@ namespace com.mivenia.video.dialogs
 					ClearErrorFile(true);
 				}
 				_sbProgress.Value = 0;
-				FinishConformToMode(false, string.Empty);
+				FinishConformToMode(_videoConverterOperations.ErrorOccured, _videoConverterOperations.ErrorMessage);
 			}
 		}
 
@@ -1831,7 +1831,7 @@ namespace com.mivenia.video.dialogs
 					ClearErrorFile(true);
 				}
 				_sbProgress.Value = 0;
-				FinishConformToMode(false, string.Empty);
+				FinishConformToMode(_videoConverterOperations.ErrorOccured, _videoConverterOperations.ErrorMessage);
 			}
 		}
 
@@ -1884,7 +1884,8 @@ namespace com.mivenia.video.dialogs
 						_imageSaved = _videoConverter.SaveCurrentImageToFile() != null;
 					}
 				}
-				FinishConformToMode(false, string.Empty);
+				FinishConformToMode(_videoConverterOperations.WasCancelled || _videoConverterOperations.ErrorOccured,
+									_videoConverterOperations.WasCancelled ? "Abbruch ohne Operation." : _videoConverterOperations.ErrorMessage);
 			}
 		}
 
@@ -2008,14 +2009,14 @@ namespace com.mivenia.video.dialogs
 					var path = RegistryAccessor.HKCUReadString("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "Sonderformat_" + ext);
 					if (string.IsNullOrEmpty(path) == false && File.Exists(path))
 					{
-						Process.Start(path, _currentVideoFileName);
+						Process.Start(path, "\"" + _currentVideoFileName + "\"");
 						return;
 					}
 					ext = ext.ToUpper();
 					path = RegistryAccessor.HKCUReadString("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "Sonderformat_" + ext);
 					if (string.IsNullOrEmpty(path) == false && File.Exists(path))
 					{
-						Process.Start(path, _currentVideoFileName);
+						Process.Start(path, "\"" + _currentVideoFileName + "\"");
 						return;
 					}
 				}

@@ -150,6 +150,10 @@ namespace com.mivenia.video.dialogs
         {
             // background
             e.Graphics.FillRectangle(Brushes.LightSalmon, ClientRectangle);
+            if (Maximum == Minimum)
+            {
+                return;
+            }
 
             // selection range
             var selectionArea = new Rectangle(
@@ -204,10 +208,9 @@ namespace com.mivenia.video.dialogs
                     _movingMode = MovingMode.MovingMax;
                     break;
                 case MoveModeAutomatic:
-                    // Automatic mode moves only the selection ends. The current value is never
-                    // chosen, even when it is nearest; a tie between dv and dmin goes to the
-                    // minimum.
-                    _movingMode = dmi == dmin ? MovingMode.MovingMin : MovingMode.MovingMax;
+                    // Automatic mode moves only the nearer selection end. The current value is
+                    // never chosen, even when it is nearest; a tie goes to the minimum.
+                    _movingMode = dmin <= dmax ? MovingMode.MovingMin : MovingMode.MovingMax;
                     break;
             }
             // Moves the chosen end to the click point at once, without waiting for a drag.
@@ -229,18 +232,17 @@ namespace com.mivenia.video.dialogs
             {
                 return;
             }
-            // SelectedMinimum and SelectedMaximum are set without comparing them, so a drag can
-            // place the minimum above the maximum.
+            // A drag stops each end of the selection at the other.
             switch (_movingMode)
             {
                 case MovingMode.MovingValue:
                     Value = val;
                     break;
                 case MovingMode.MovingMin:
-                    SelectedMinimum = val;
+                    SelectedMinimum = Math.Min(val, SelectedMaximum);
                     break;
                 case MovingMode.MovingMax:
-                    SelectedMaximum = val;
+                    SelectedMaximum = Math.Max(val, SelectedMinimum);
                     break;
             }
         }

@@ -33,10 +33,9 @@ namespace com.mivenia.video.main {
                 if (args.Length >= 1) {
                     //we check if we have enough args - or more than one short filename
                     string[] returnedArgs = args;
-                    if (args.Length == 1) {
-                        // A lone argument is split at spaces, so "clip.mp4 silent" becomes file
-                        // plus option; a lone path containing a space is cut too, and only its
-                        // first piece is checked as a file.
+                    if (args.Length == 1 && !File.Exists(args[0])) {
+                        // A lone argument that is no file is split at spaces, so "clip.mp4 silent"
+                        // becomes file plus option.
                         returnedArgs = args[0].Split(' ');
                     }
                     string tmpFile = returnedArgs[0];
