@@ -304,7 +304,9 @@ namespace com.mivenia.framework.common
                         success = TryParseYear(elements[1], out year) && TryParseMonth(elements[0], out month);
                         break;
                     case 3:
-                        success = TryParseYear(elements[2], out year) && TryParseMonth(elements[1], out month) && TryParseDay(elements[0], out day);
+                        string reason;
+                        success = TryParseYear(elements[2], out year) && TryParseMonth(elements[1], out month) && TryParseDay(elements[0], out day)
+                                  && new DateValidation(year.Value, month.Value, day.Value).IsValid(out reason);
                         break;
                 }
             }

@@ -26,11 +26,12 @@ namespace com.mivenia.framework.common
                             if (domain.Contains("."))
                             {
                                 var domsplit = domain.Split('.');
-                                if ((domsplit[0].Length > 1) && (domsplit[1].Length > 1))
+                                var topLevel = domsplit[domsplit.Length - 1];
+                                if ((domsplit[0].Length > 0) && (topLevel.Length > 1))
                                 {
-                                    // Allows a second label of up to 4 characters, although the
+                                    // Allows a top level domain of up to 4 characters, although the
                                     // warning text mentions 3.
-                                    if (domsplit[1].Length <= 4)
+                                    if (topLevel.Length <= 4)
                                     {
                                         return true;
                                     }
@@ -385,12 +386,14 @@ namespace com.mivenia.framework.common
                                     }
                                     else
                                     {
-                                        // Int32.Parse throws on non-digits here; hours, minutes or
-                                        // seconds out of range are set to 0 with a warning, not
-                                        // rejected.
-                                        hour = Int32.Parse(strTimeStrings[0]);
-                                        min = Int32.Parse(strTimeStrings[1]);
-                                        sec = Int32.Parse(strTimeStrings[2]);
+                                        // A time of other characters than digits is no time; hours,
+                                        // minutes or seconds out of range are set to 0 with a
+                                        // warning, not rejected.
+                                        if (!Int32.TryParse(strTimeStrings[0], out hour) || !Int32.TryParse(strTimeStrings[1], out min) || !Int32.TryParse(strTimeStrings[2], out sec))
+                                        {
+                                            Logger.Warn("Die Uhrzeit besteht nicht aus Zahlen " + strTime);
+                                            return null;
+                                        }
 
                                         if ((hour < 0) || (hour > 23))
                                         {
@@ -416,20 +419,29 @@ namespace com.mivenia.framework.common
                             #endregion find time in time string
 
                             // A 4-digit first part means year-month-day, otherwise day-month-year;
-                            // new DateTime throws for impossible dates such as 31.02.
-                            if (strDateParts[0].Length == 4)
+                            // parts that are no numbers and impossible dates such as 31.02. are no
+                            // date.
+                            try
                             {
-                                var year = Int32.Parse(strDateParts[0]);
-                                var month = Int32.Parse(strDateParts[1]);
-                                var date = Int32.Parse(strDateParts[2]);
-                                result = new DateTime(year, month, date, hour, min, sec);
+                                if (strDateParts[0].Length == 4)
+                                {
+                                    var year = Int32.Parse(strDateParts[0]);
+                                    var month = Int32.Parse(strDateParts[1]);
+                                    var date = Int32.Parse(strDateParts[2]);
+                                    result = new DateTime(year, month, date, hour, min, sec);
+                                }
+                                else
+                                {
+                                    var year = Int32.Parse(strDateParts[2]);
+                                    var month = Int32.Parse(strDateParts[1]);
+                                    var date = Int32.Parse(strDateParts[0]);
+                                    result = new DateTime(year, month, date, hour, min, sec);
+                                }
                             }
-                            else
+                            catch (Exception exception)
                             {
-                                var year = Int32.Parse(strDateParts[2]);
-                                var month = Int32.Parse(strDateParts[1]);
-                                var date = Int32.Parse(strDateParts[0]);
-                                result = new DateTime(year, month, date, hour, min, sec);
+                                Logger.Warn("Konnte die Zeichenfolge '" + datumAlsStringIn + "' nicht in ein Datum umwandeln: " + exception.Message);
+                                return null;
                             }
                         }
                     }
