@@ -483,21 +483,18 @@ namespace com.mivenia.drariNix.core
         #region Eigenschaften im Allgemeinen
 
         /// <summary>
-        /// These four rights are asked of the native library once, while the static members of Core
-        /// are initialised. That happens on the first access to Core, before any other method runs.
-        /// If the library cannot be loaded or bound at that point, the type initialiser fails, and
-        /// every later use of Core throws TypeInitializationException. Rights changed in the
-        /// database after that moment are not seen until the process restarts. Only a return value
-        /// of exactly 1 counts as granted; 0, negative codes and any other value mean no right.
+        /// These four rights are asked of the native library each time they are read, so rights
+        /// changed in the database are seen at once. Only a return value of exactly 1 counts as
+        /// granted; 0, negative codes and any other value mean no right.
         /// </summary>
-        public static bool CurrentUserMayReorgDB { get; }
-            = hasCurrentUserRight("mayReorgDB") == 1;
-        public static bool CurrentUserMayChangeKategoriebaum { get; }
-            = hasCurrentUserRight("mayRestructureTopCategories") == 1;
-        public static bool CurrentUserMayChangeOrtbaum { get; }
-            = hasCurrentUserRight("mayRestructureTopLocations") == 1;
-        public static bool CurrentUserMayChangeSchlagwortbaum { get; }
-            = hasCurrentUserRight("mayRestructureTopKeywords") == 1;
+        public static bool CurrentUserMayReorgDB
+            => hasCurrentUserRight("mayReorgDB") == 1;
+        public static bool CurrentUserMayChangeKategoriebaum
+            => hasCurrentUserRight("mayRestructureTopCategories") == 1;
+        public static bool CurrentUserMayChangeOrtbaum
+            => hasCurrentUserRight("mayRestructureTopLocations") == 1;
+        public static bool CurrentUserMayChangeSchlagwortbaum
+            => hasCurrentUserRight("mayRestructureTopKeywords") == 1;
 
         #endregion
 
