@@ -184,6 +184,9 @@ namespace com.mivenia.tests
             Assert.Equal("OK#", Request("annotate#" + tif + "#" + _folder + "/c_text.tif#Urlaub 2020#" + font + "#50#0#0#1#0#0#1#9##"));
             Assert.Equal(Color.White.ToArgb(), PixelOf(_folder + "/c_text.tif", 298, 198).ToArgb());
             Assert.True(PixelOf(_folder + "/c_text.tif", 5, 5).B > 200, "the picture is kept");
+
+            // an empty text
+            Assert.Equal("OK#", Request("annotate#" + png + "#" + _folder + "/e.png##" + font + "#50#0#0#1#0#0#1#9##"));
         }
 
         [Fact]
@@ -202,6 +205,8 @@ namespace com.mivenia.tests
             Assert.Equal("Error", Request("drehen#a.jpg#"));
             Assert.Equal("Error", Request("zoom#a.jpg#b.jpg#100#"));
             Assert.StartsWith("ERROR#", Request("zoom#" + _folder + "/fehlt.jpg#" + _folder + "/b.jpg#100#100#"));
+            // a picture that cannot be saved where it is asked for
+            Assert.StartsWith("ERROR#", Request("zoom#" + Picture("a.jpg", 40, 30, ImageFormat.Jpeg) + "#" + _folder + "/fehlt/b.jpg#20#20#"));
         }
 
         private void Click(string handler, EventArgs e = null)

@@ -118,6 +118,13 @@ namespace com.mivenia.tests
             using (var after = new Bitmap(tiff))
                 Assert.True(new[] { 5, 55 }.All(x => before.GetPixel(x, 5) == after.GetPixel(x, 5)), "the pixels stay as they are stored");
 
+            // into another file, taking the place of the Photoshop block
+            string photoshop = Picture("s.tif", ImageFormat.Tiff, "-Photoshop:CopyrightFlag=True");
+            Assert.Equal("OK#", Request("writeIPTC#" + photoshop + "#" + _folder + "/u.tif#" + Fields));
+            Assert.Equal("Titel", Tag(_folder + "/u.tif", "Caption-Abstract"));
+            Assert.Null(Tag(_folder + "/u.tif", "CopyrightFlag"));
+            Assert.Null(Tag(photoshop, "Caption-Abstract"));
+
             Assert.Equal("OK#", Request("writeIPTC#" + Picture("p.png", ImageFormat.Png) + "#" + _folder + "/q.png#" + Fields));
             Assert.Null(Tag(_folder + "/q.png", "Caption-Abstract"));
         }

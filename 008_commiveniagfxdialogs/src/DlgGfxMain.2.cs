@@ -167,8 +167,9 @@ namespace com.mivenia.gfx.dialogs
                                     Closing -= MiveniaGfxFormClosing;
                                     Application.Exit();
                                     // Set after Exit so that the reply below is skipped; a real
-                                    // shutdown is never answered.
+                                    // shutdown is never answered, and the loop ends.
                                     _appIsShutDown = true;
+                                    return;
                                 }
                                 else
                                 {
@@ -215,8 +216,11 @@ namespace com.mivenia.gfx.dialogs
                 {
                     // The handle is released on every exit because WorkerDoWork creates the
                     // mailslot again under the same name, and Win32 refuses a mailslot name that
-                    // is still in use.
-                    External.CloseHandle(mh);
+                    // is still in use. A shutdown has closed it already.
+                    if (!_appIsShutDown)
+                    {
+                        External.CloseHandle(mh);
+                    }
                 }
             }
 
@@ -386,6 +390,10 @@ namespace com.mivenia.gfx.dialogs
 
                         tifFileRead.Save(outFile); 
                     }
+                    foreach (var page in imageControlPages)
+                    {
+                        page.Dispose();
+                    }
 
                     File.Delete(tifImageFileName);
                     File.Move(outFile, tifImageFileName);
@@ -405,19 +413,21 @@ namespace com.mivenia.gfx.dialogs
             {
                 var allPages = new List<Image>();
 
-                // GDI+ keeps the file locked for as long as this bitmap is alive.
-                var bitmap = (Bitmap)Image.FromFile(file);
-
-                int noOfPages = bitmap.GetFrameCount(FrameDimension.Page);
-
-                for (int i = 0; i < noOfPages; i++)
+                // GDI+ keeps the file locked for as long as this bitmap is alive, so it is disposed
+                // once the pages are copied.
+                using (var bitmap = (Bitmap)Image.FromFile(file))
                 {
-                    bitmap.SelectActiveFrame(FrameDimension.Page, i);
-                    // Each page becomes a single-page TIFF in its own stream. GDI+ needs that
-                    // stream to stay open for as long as the image created from it is used.
-                    MemoryStream byteStream = new MemoryStream();
-                    bitmap.Save(byteStream, ImageFormat.Tiff);
-                    allPages.Add(Image.FromStream(byteStream));
+                    int noOfPages = bitmap.GetFrameCount(FrameDimension.Page);
+
+                    for (int i = 0; i < noOfPages; i++)
+                    {
+                        bitmap.SelectActiveFrame(FrameDimension.Page, i);
+                        // Each page becomes a single-page TIFF in its own stream. GDI+ needs that
+                        // stream to stay open for as long as the image created from it is used.
+                        MemoryStream byteStream = new MemoryStream();
+                        bitmap.Save(byteStream, ImageFormat.Tiff);
+                        allPages.Add(Image.FromStream(byteStream));
+                    }
                 }
                 return allPages;
             }

@@ -214,10 +214,11 @@ namespace com.mivenia.gfx.dialogs
 
           case ImageType.Tiff:
           {
+            string ziel = fileNameDst;
             using (FileStream fsSrc = new FileStream(fileNameSrc, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-              // For TIFF the output always goes through a temporary file and then replaces the
-              // source, so fileNameDst from the caller is never used in this branch.
+              // For TIFF the output always goes through a temporary file, which then becomes
+              // the destination.
               fileNameDst = Path.GetRandomFileName();
               Logger.Debug("Verwende Zwischendatei " + fileNameDst);
 
@@ -250,14 +251,14 @@ namespace com.mivenia.gfx.dialogs
                   converted.Add(new TiffTagExtended(new TiffTag(0x83BB, iptc.CreateIptcDataBlock(), TiffTagDataType.Byte)));
 
                   //Man verhindert mit dem Entfernen, das Daten doppelt kmmen 
-                  foreach (TiffTagExtended tag in converted)
+                  foreach (TiffTag tag in wi.Tags)
                   {
                     //8649 = IPTC 2nd IFD (PlugIn binary data, position 34377)
                     if (tag.ID == 0x8649)
                     {
                       // The loop breaks right after Remove so that the collection is not
                       // enumerated again after it has been changed.
-                      converted.Remove(tag);
+                      wi.Tags.Remove(tag);
                       break;
                     }
                   }
@@ -272,10 +273,10 @@ namespace com.mivenia.gfx.dialogs
               }
             }
 
-            // The TIFF source is replaced only after both streams are closed by the using blocks;
-            // deleting the file while it is still open would fail.
-            File.Delete(fileNameSrc);
-            File.Move(fileNameDst, fileNameSrc);
+            // The destination, which may be the source, is replaced only after both streams are
+            // closed by the using blocks; deleting the file while it is still open would fail.
+            File.Delete(ziel);
+            File.Move(fileNameDst, ziel);
             break;
           }
 
@@ -283,9 +284,10 @@ namespace com.mivenia.gfx.dialogs
           default:
             // Other formats, GIF among them, are only re-encoded to fileNameDst; the IPTC
             // collection built above is not written for them.
-            AtalaImage image = new AtalaImage(fileNameSrc);
-            image.Save(fileNameDst, GetEncoder(_currentImageType), null);
-            image.Dispose();
+            using (AtalaImage image = new AtalaImage(fileNameSrc))
+            {
+              image.Save(fileNameDst, GetEncoder(_currentImageType), null);
+            }
             break;
         }
       }
@@ -952,7 +954,11 @@ namespace com.mivenia.gfx.dialogs
           #endregion
 
           // The fields are in a fixed order, 18 in all, each followed by '#'. A '#' inside a value
-          // would shift every field after it for the receiver.
+          // would shift every field after it for the receiver, so the lists taken from XMP or the
+          // file lose theirs as the other values do in CleanString.
+          schlagworte = schlagworte.Replace("#", string.Empty);
+          kategorie = kategorie.Replace("#", string.Empty);
+          orte = orte.Replace("#", string.Empty);
           reply = objektbeschreibung + "#" + assistenten + "#" + ueberschrift + "#" + hinweise + "#" + schlagworte +
                   "#" + kategorie + "#" + autorName + "#" + titel + "#" + rechte + "#" + quelle + "#" + objektName +
                   "#" + erstellungsdatum + "#" + orte + "#" + staat + "#" + land + "#" + auftraggeberCode + "#" +

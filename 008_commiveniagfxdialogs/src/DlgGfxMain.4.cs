@@ -400,19 +400,20 @@ namespace com.mivenia.gfx.dialogs
                 }
                 catch (Exception e) {
                     Logger.Error("Problem bei der grafischen Operation : " + e.Message);
-                    // On failure the method returns without rethrowing, so callers still report
-                    // success and a temp file may be left behind.
-                    return;
+                    // The caller reports the failure; the temp file goes.
+                    if (tempWriteFile) {
+                        File.Delete(fileNameOut);
+                    }
+                    throw;
                 }
 
                 if (tempWriteFile) {
                     // Batch: sonderlocke
                     try {
                         // The target's attributes are reset first so a read-only target can be
-                        // deleted and replaced.
+                        // replaced; it is overwritten by the copy, not deleted before it.
                         File.SetAttributes(opFile, FileAttributes.Normal);
-                        File.Delete(opFile);
-                        File.Copy(fileNameOut, opFile);
+                        File.Copy(fileNameOut, opFile, true);
                         File.Delete(fileNameOut);
                     }
                     catch (Exception e) {
@@ -537,6 +538,7 @@ namespace com.mivenia.gfx.dialogs
                         }
                         catch (Exception e) {
                             Logger.Error("Sampling to " + x + " DPI Problem: " + e.Message);
+                            throw;
                         }
                     }
                     else {

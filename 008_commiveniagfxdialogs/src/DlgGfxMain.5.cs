@@ -646,9 +646,11 @@ namespace com.mivenia.gfx.dialogs
                     bool DieGrosseGefunden = false;
 
                     while (DieGrosseGefunden == false) {
+                        parameters.Font.Dispose();
                         parameters.Font = new Font(pfcoll.Families[0], iP);
                         SizeF textsize = Canvas.CalculateTextSize(parameters.Text, parameters.Font); //size in pixels.
-                        if (textsize.Width < _imageViewer.Image.Width) {
+                        // a text without width, such as an empty one, cannot grow to the picture's width
+                        if (textsize.Width > 0 && textsize.Width < _imageViewer.Image.Width) {
                             iP = iP + 1;
                         } else {
                             DieGrosseGefunden = true;
@@ -660,6 +662,7 @@ namespace com.mivenia.gfx.dialogs
                     double proz = (iP / 100.0) * fs;
                     int prozi = (int)proz;
                     parameters.Position = new Point(position.X, position.Y);
+                    parameters.Font.Dispose();
                     parameters.Font = new Font(pfcoll.Families[0], prozi);
                     
                     SizeF size = Canvas.CalculateTextSize(parameters.Text, parameters.Font); //size in pixels.
@@ -720,6 +723,8 @@ namespace com.mivenia.gfx.dialogs
                     }
 
                     canvas.DrawText(parameters.Text, parameters.Position, parameters.Font, new SolidFill(parameters.Color), new SolidFill(paramback), fmt);
+                    parameters.Font.Dispose();
+                    pfcoll.Dispose();
                     if (File.Exists(dest)) File.SetAttributes(dest, FileAttributes.Normal);
                     _imageViewer.Save(dest, GetEncoder(_currentImageType));
                     reply = "OK#";
@@ -869,8 +874,8 @@ namespace com.mivenia.gfx.dialogs
                         else {
                             // Die eigentlichen Brüche bearbeiten
                             try {
-                                double n2 = double.Parse(parts[0]);
-                                double d2 = double.Parse(parts[1]);
+                                double n2 = double.Parse(parts[0], CultureInfo.InvariantCulture);
+                                double d2 = double.Parse(parts[1], CultureInfo.InvariantCulture);
 
                                 double result = Math.Round(n2 / d2, 2);
 

@@ -303,17 +303,17 @@ namespace com.mivenia.gfx.dialogs {
                             Logger.Info("Modell: " + strModell);
                         }
 
-                        strBlitz = exif.GetTagByNameIgnoreCase("Flash");
-                        if (!string.IsNullOrEmpty(strBlitz)) {
-                            strBlitz = strBlitz.ToLower().Contains("did not") || strBlitz.ToLower().Contains("no flash") ? "NEIN" : "JA";
+                        string blitz = exif.GetTagByNameIgnoreCase("Flash");
+                        if (!string.IsNullOrEmpty(blitz)) {
+                            strBlitz = blitz.ToLower().Contains("did not") || blitz.ToLower().Contains("no flash") ? "NEIN" : "JA";
                             Logger.Info("Blitz: " + strBlitz);
                         }
 
                         // Any ColorSpace text containing "RGB" counts as colour, not only an exact
                         // "sRGB".
-                        strFarbe = exif.GetTagByNameIgnoreCase("ColorSpace");
-                        if (!string.IsNullOrEmpty(strFarbe)) {
-                            strFarbe = strFarbe.Contains("RGB") ? "JA" : "NEIN";
+                        string farbe = exif.GetTagByNameIgnoreCase("ColorSpace");
+                        if (!string.IsNullOrEmpty(farbe)) {
+                            strFarbe = farbe.Contains("RGB") ? "JA" : "NEIN";
                             Logger.Info("Farbe: " + strFarbe);
                         }
 
@@ -467,8 +467,10 @@ namespace com.mivenia.gfx.dialogs {
         private static void ShowDiagnose() {
             using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
             {
-                DlgDiagnose dia = new DlgDiagnose();
-                dia.ShowDialog();
+                using (DlgDiagnose dia = new DlgDiagnose())
+                {
+                    dia.ShowDialog();
+                }
             }
         }
 

@@ -405,6 +405,7 @@ namespace com.mivenia.gfx.dialogs
                     {
                         // arrays are not yet supported.
                         Logger.Error("Editing of array tag items is not implemented.");
+                        return;
                     }
                     
                     this.Data = value;

@@ -616,8 +616,10 @@ namespace com.mivenia.gfx.dialogs
 		{
 			using (LogManager.GetTracer(Logger))
 			{
-				var dlgAbout = new DlgAbout(this.IsOnline);
-				dlgAbout.ShowDialog();
+				using (var dlgAbout = new DlgAbout(this.IsOnline))
+				{
+					dlgAbout.ShowDialog();
+				}
 			}
 		}
 
