@@ -62,6 +62,19 @@ namespace com.mivenia.tests
         }
 
         [Fact]
+        public void ASilentExplodeAfterAFailedOneKeepsItsStills()
+        {
+            var converter = new VideoConverter { VideoFile = Clips.Make(_folder, "zweimal.mp4") };
+            converter.ExplodeDesPath = Path.Combine(_folder, "fehlt");
+            converter.ExplodeSilent(2);
+            Assert.True(converter.ErrorOccured);
+
+            converter.ExplodeDesPath = _folder;
+            converter.ExplodeSilent(2);
+            Assert.Equal(2, Directory.GetFiles(_folder, "*.jpg").Length);
+        }
+
+        [Fact]
         public void SceneChangeDetectionTakesTheThresholdInPercent()
         {
             var video = CutAtOneSecond();

@@ -1055,6 +1055,9 @@ namespace com.mivenia.video
         {
             using (LogManager.GetTracer(Logger))
             {
+                // a cancel or error of an earlier operation is not this one's
+                WasCancelled = false;
+                ErrorOccured = false;
                 NumParts = numParts;
                 Explode();
                 OnVideoExploded(_currentVideoFileName, _explodedFiles);
@@ -1068,6 +1071,8 @@ namespace com.mivenia.video
         {
             using (LogManager.GetTracer(Logger))
             {
+                WasCancelled = false;
+                ErrorOccured = false;
                 Threshold = threshold;
                 SceneChangeDetection();
                 OnVideoSceneChangeDetected(_currentVideoFileName, _explodedFiles);
