@@ -39,6 +39,7 @@ namespace com.mivenia.thesaurus.dialogs
                         || !string.IsNullOrEmpty(_filterBeschreibung);
                 DataBind();
             }
+            dlg.Dispose();
         }
 
         private void BtnSucheBegriffClick(object sender, EventArgs e)
@@ -66,6 +67,7 @@ namespace com.mivenia.thesaurus.dialogs
                     }
                 }
             }
+            dlg.Dispose();
         }
 
         private static void CopyTree(TreeView src, TreeView dst)
@@ -253,8 +255,10 @@ namespace com.mivenia.thesaurus.dialogs
 
         private static void ShowDiagnose()
         {
-            DlgDiagnose dlgDiagnose = new DlgDiagnose();
-            dlgDiagnose.ShowDialog();
+            using (DlgDiagnose dlgDiagnose = new DlgDiagnose())
+            {
+                dlgDiagnose.ShowDialog();
+            }
         }
 
         private void TsDiagnoseWarningClick(object sender, EventArgs e)
@@ -323,8 +327,10 @@ namespace com.mivenia.thesaurus.dialogs
             // session.
             using (LogManager.GetTracer(Logger))
             {
-                XMessageBoxManager manager = new XMessageBoxManager();
-                manager.ShowDialog();
+                using (XMessageBoxManager manager = new XMessageBoxManager())
+                {
+                    manager.ShowDialog();
+                }
             }
         }
 
