@@ -80,7 +80,8 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 // OK and Clear share one rule: enabled only while the text box is not empty.
                 btnClearAll.Enabled = !String.IsNullOrEmpty(txtVerzeichnis.Text);
                 btnOK.Enabled = btnClearAll.Enabled;
-                _lstPathes.RemoveAll(p => Array.IndexOf(txtVerzeichnis.Text.Split(';'), p) < 0);
+                string[] pfade = txtVerzeichnis.Text.Split(';');
+                _lstPathes.RemoveAll(p => Array.IndexOf(pfade, p) < 0);
             }
         }
 
