@@ -120,7 +120,7 @@ namespace com.mivenia.query.main
                                 givenParameterCount, neededParameterCount));
 
                         if (neededParameterCount > 0)
-                            ParmeterEinsetzen(_sqlAbfrage);
+                            ParameterEinsetzen(_sqlAbfrage);
 
                         if (!CheckParameter(_sqlAbfrage))
                         {
@@ -496,7 +496,7 @@ namespace com.mivenia.query.main
             }
         }
 
-        private void ParmeterEinsetzen(string miveniaAnfrage)
+        private void ParameterEinsetzen(string miveniaAnfrage)
         {
             using (LogManager.GetTracer(Logger))
             {
