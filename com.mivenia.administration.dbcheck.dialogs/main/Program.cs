@@ -32,15 +32,15 @@ namespace com.mivenia.administration.dbcheck.main
 
         private static void EndApplicationWithMessage(Exception ex)
         {
-            String str1 = "Information zum Fehler: " + ex.Message + Environment.NewLine + "Stack: " + Environment.NewLine + ex.StackTrace;
-            String str = "Es ist ein unerwarteter Anwendungsfehler aufgetreten. Das Programm-Modul muss darum nun beendet werden." + Environment.NewLine + Environment.NewLine +
+            String diagnosedaten = "Information zum Fehler: " + ex.Message + Environment.NewLine + "Stack: " + Environment.NewLine + ex.StackTrace;
+            String frage = "Es ist ein unerwarteter Anwendungsfehler aufgetreten. Das Programm-Modul muss darum nun beendet werden." + Environment.NewLine + Environment.NewLine +
                          "Möchten Sie die Diagnosedaten nun ansehen?";
-            Logger.Error(str1);
-            if (MessageBox.Show(str, "Unerwarteter Anwendungsfehler", MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.Yes)
+            Logger.Error(diagnosedaten);
+            if (MessageBox.Show(frage, "Unerwarteter Anwendungsfehler", MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.Yes)
             {
-                DlgDiagnose dlgDia = new DlgDiagnose();
-                dlgDia.HinweisZumFehler = str1;
-                dlgDia.ShowDialog();
+                DlgDiagnose dlgDiagnose = new DlgDiagnose();
+                dlgDiagnose.HinweisZumFehler = diagnosedaten;
+                dlgDiagnose.ShowDialog();
             }
             Application.Exit();
         }

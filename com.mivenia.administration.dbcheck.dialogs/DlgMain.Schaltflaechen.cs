@@ -631,7 +631,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 							var newLstDoppelte = new List<string>();
 							foreach (var currentDoppelte in _lstDoppelte.Items)
 							{
-								if ((string) currentDoppelte != (string) imgNrDateiName)
+								if ((string) currentDoppelte != imgNrDateiName)
 								{
 									newLstDoppelte.Add((string) currentDoppelte);
 								}
@@ -642,7 +642,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 							_lstDoppelte.Items.Clear();
 							foreach (var currentDoppelte in newLstDoppelte)
 							{
-								_lstDoppelte.Items.Add((string) currentDoppelte);
+								_lstDoppelte.Items.Add(currentDoppelte);
 							}
 							if (_lstDoppelte.Items.Count > 0)
 							{
@@ -904,7 +904,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 						_currentSelectedDuplikat = datei;
 						ShowSelectedDoppeltesImage(datei);
 					}
-					EnableOpertaionAufDoppelten(chkDuplikate.CheckedItems.Count > 0);
+					EnableOperationAufDoppelten(chkDuplikate.CheckedItems.Count > 0);
 				}
 			}
 		}

@@ -705,7 +705,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
             {
                 var selectedItem = (String)chkLstUeberfluessige.SelectedItem;
                 ShowSelectedUeberfluessigesImage(selectedItem);
-                EnableOpertaionAufUeberfluessigen(chkLstUeberfluessige.CheckedItems.Count > 0);
+                EnableOperationAufUeberfluessigen(chkLstUeberfluessige.CheckedItems.Count > 0);
             }
         }
  
@@ -801,7 +801,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
         /// Enables the opertaion auf ueberfluessigen.
         /// </summary>
         /// <param name="b">if set to <c>true</c> [b].</param>
-        private void EnableOpertaionAufUeberfluessigen(bool b)
+        private void EnableOperationAufUeberfluessigen(bool b)
         {
             using (LogManager.GetTracer(Logger))
             {
@@ -827,7 +827,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
                     chkLstUeberfluessige.SetItemChecked(i, true);
                     b = true;
                 }
-                EnableOpertaionAufUeberfluessigen(b);
+                EnableOperationAufUeberfluessigen(b);
             }
         }
 
@@ -844,7 +844,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 {
                     chkLstUeberfluessige.SetItemChecked(i, false);
                 }
-                EnableOpertaionAufUeberfluessigen(false);
+                EnableOperationAufUeberfluessigen(false);
             }
         }
 

@@ -124,11 +124,11 @@ namespace com.mivenia.administration.core
         public static int GetImgAttr(string nameOrPath, ref string keywords, ref string categories, ref string locations, ref string people,
                                      ref string dateCreated, ref string caption, ref string titel, ref string objectName, ref string jobId,
                                      ref string instructions, ref string insertDate, ref int height, ref int width,
-                                     ref string s1, ref string s2, ref string s3, ref string s4, ref string s5, ref string s6, ref string s7, ref string s8,
-                                     ref string s9, ref string s10, ref string s11, ref string s12, ref string s13, ref string s14, ref string s15,
-                                     ref string s16, ref string s17, ref string s18, ref string s19, ref string s20, ref string s21, ref string s22,
-                                     ref string s23, ref string s24, ref int dpi, ref int bpp, ref long fileSize,
-                                     ref int n1, ref int n2, ref int n3, ref int n4, ref int n5, ref long l1, ref long l2, ref long l3, ref long l4)
+                                     ref string objectTypeReference, ref string objectAttributeReference, ref string formatName, ref string iptcByline, ref string iptcBylineTitle, ref string iptcEpisodeNumber, ref string iptcOriginalTransmissionReference, ref string iptcSeriesName,
+                                     ref string iptcVideoDataAre, ref string iptcOriginatingProgram, ref string iptcVideoDataDfr, ref string iptcProgramVersion, ref string iptcVideoDataFid, ref string iptcVideoDataPid, ref string iptcVideoDataStp,
+                                     ref string iptcScene, ref string iptcSubject, ref string iptcCopyrightNotice, ref string iptcSupplementalCategories, ref string iptcOriginalCopyrightNotice, ref string iptcSource, ref string copyright,
+                                     ref string terms, ref string xmpCopyrightUrl, ref int dpi, ref int bpp, ref long fileSize,
+                                     ref int sqmFlag, ref int alarm, ref int folderView, ref int folderItemView, ref int folderStatus, ref long creationDate, ref long modificationDate, ref long lastEdited, ref long flags)
         {
             return GetImgAttr(nameOrPath, ref keywords, ref categories, ref locations, ref people, ref dateCreated, ref caption, ref insertDate);
         }
@@ -137,12 +137,12 @@ namespace com.mivenia.administration.core
         /// The same in the older form, with the insert date last.
         /// </summary>
         public static int GetImgAttr(string nameOrPath, ref string keywords, ref string categories, ref string locations, ref string people,
-                                     ref string dateCreated, ref string caption, ref string langDesc, ref string c1, ref string c2, ref string c3,
-                                     ref string c4, ref int bitsPerSample, ref int samplesPerPixel,
-                                     ref string s1, ref string s2, ref string s3, ref string s4, ref string s5, ref string s6, ref string s7, ref string s8,
-                                     ref string s9, ref string s10, ref string s11, ref string s12, ref string s13, ref string s14, ref string s15,
-                                     ref int width, ref int height, ref long size, ref int n1, ref int n2, ref int n3, ref int n4, ref int n5,
-                                     ref long l1, ref long l2, ref long l3, ref string insertDate)
+                                     ref string dateCreated, ref string caption, ref string langDesc, ref string crs1, ref string crs2, ref string crs3,
+                                     ref string crs4, ref int bitsPerSample, ref int samplesPerPixel,
+                                     ref string create, ref string stui, ref string exif1, ref string exif2, ref string exif3, ref string subDate, ref string revDate, ref string iptcDate,
+                                     ref string iptcTime, ref string origDate, ref string origTime, ref string digDate, ref string digTime, ref string author, ref string pix,
+                                     ref int width, ref int height, ref long size, ref int step, ref int access, ref int rating, ref int readOnly, ref int flag,
+                                     ref long orig, ref long dig, ref long sub, ref string insertDate)
         {
             return GetImgAttr(nameOrPath, ref keywords, ref categories, ref locations, ref people, ref dateCreated, ref caption, ref insertDate);
         }

@@ -319,9 +319,9 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 btnFehlendeDateienSuchen.Visible = chkLstFehlende.Items.Count > 0;
                 btnDeleteFromDB.Enabled = false;
                 Fill(chkLstUeberfluessige.Items, _lstUnknownFiles);
-                EnableOpertaionAufUeberfluessigen(false);
+                EnableOperationAufUeberfluessigen(false);
                 Fill(chkListWrongFolder.Items, _lstFilesInWrongFolder);
-                EnableOpertaionAufFv(false);
+                EnableOperationAufFv(false);
                 Fill(_lstDoppelte.Items, _mapPathDoppelte.Keys);
             }
         }
@@ -359,7 +359,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
         /// The duplicates have no operations of their own: a copy is deleted or moved in the list
         /// of unknown files or of files in the wrong folder.
         /// </summary>
-        private void EnableOpertaionAufDoppelten(bool b)
+        private void EnableOperationAufDoppelten(bool b)
         {
         }
 

@@ -91,11 +91,11 @@ namespace com.mivenia.administration.dbcheck.dialogs
 					lblDateiAttributeFV.Text = Resources.DlgMain_ShowSelectedImageDescription_Dateigröße__ + _fi.Length + Environment.NewLine + Resources.DlgMain_ShowSelectedImageDescription_Erstellungsdatum__ + _fi.CreationTime + Environment.NewLine + Resources.DlgMain_ShowSelectedImageDescription_letzter_Zugriff__ + _fi.LastAccessTime + Environment.NewLine + Resources.DlgMain_ShowSelectedImageDescription_letzte_Änderung__ + _fi.LastWriteTime;
 					// The move and delete buttons follow the number of checked items, not the
 					// selected one.
-					EnableOpertaionAufFv(chkListWrongFolder.CheckedItems.Count > 0);
+					EnableOperationAufFv(chkListWrongFolder.CheckedItems.Count > 0);
 				}
 			}
 		}
-		void EnableOpertaionAufFv(bool b)
+		void EnableOperationAufFv(bool b)
 		{
 			using (LogManager.GetTracer(Logger))
 			{
@@ -136,7 +136,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 						groupTrue = true;
 					}
 				}
-				EnableOpertaionAufFv(groupTrue);
+				EnableOperationAufFv(groupTrue);
 			}
 		}
 		void BtnDeSelectAllFalschesVerzeichnisClick(object sender, EventArgs e)
@@ -147,7 +147,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 				{
 					chkListWrongFolder.SetItemChecked(n, false);
 				}
-				EnableOpertaionAufFv(false);
+				EnableOperationAufFv(false);
 			}
 		}
 
