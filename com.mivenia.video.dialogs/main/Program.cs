@@ -77,21 +77,21 @@ namespace com.mivenia.video.main {
         }
 
         private static void EndApplicationWithMessage(Exception ex) {
-            String str1 = "Information zum Fehler: " + ex.Message + Environment.NewLine + "Stack: " + Environment.NewLine + ex.StackTrace;
-            String str = "Es ist ein unerwarteter Anwendungsfehler aufgetreten. Das Programm-Modul muss darum nun beendet werden." + Environment.NewLine + Environment.NewLine +
+            String diagnosedaten = "Information zum Fehler: " + ex.Message + Environment.NewLine + "Stack: " + Environment.NewLine + ex.StackTrace;
+            String frage = "Es ist ein unerwarteter Anwendungsfehler aufgetreten. Das Programm-Modul muss darum nun beendet werden." + Environment.NewLine + Environment.NewLine +
                          "Bitte helfen Sie dabei, mivenia zu verbessern und senden die Diagnosedaten mit dem folgenden Dialog an den mivenia-Support - vielen Dank!" + Environment.NewLine +
                          Environment.NewLine + "Möchten Sie die Diagnosedaten nun an mivenia übermitteln?";
             // Logged before the question, so the details are kept even if the user declines.
-            Logger.Error(str1);
-            if (MessageBox.Show(str, "Unerwarteter Anwendungsfehler", MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.Yes) {
-                DlgDiagnose dlgDia = new DlgDiagnose();
-                dlgDia.HinweisZumFehler = str1;
-                dlgDia.ShowDialog();
+            Logger.Error(diagnosedaten);
+            if (MessageBox.Show(frage, "Unerwarteter Anwendungsfehler", MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.Yes) {
+                DlgDiagnose dlgDiagnose = new DlgDiagnose();
+                dlgDiagnose.HinweisZumFehler = diagnosedaten;
+                dlgDiagnose.ShowDialog();
             }
             try {
                 // The field is still null when the failure came from a form constructor; the
                 // resulting NullReferenceException ends in the catch below.
-                _currentRunningVideoconverterMainApplication.SaveErrorFile(str);
+                _currentRunningVideoconverterMainApplication.SaveErrorFile(frage);
             }
             catch (Exception ex1) {
                 Logger.Error("Es konnte keine err-Datei geschrieben werden: " + ex1.Message);
