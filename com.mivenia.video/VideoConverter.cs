@@ -283,7 +283,7 @@ namespace com.mivenia.video
             }
         }
 
-        private void OnVideoSceneChangeDetected(String filenamee, List<string> explodedFiles)
+        private void OnVideoSceneChangeDetected(String filename, List<string> explodedFiles)
         {
             using (LogManager.GetTracer(Logger))
             {
@@ -298,8 +298,8 @@ namespace com.mivenia.video
                 }
                 else if (FilmSceneChangeDetectedEvent != null)
                 {
-                    Assert.AssertFileExists(filenamee);
-                    FilmSceneChangeDetectedEvent(filenamee, explodedFiles);
+                    Assert.AssertFileExists(filename);
+                    FilmSceneChangeDetectedEvent(filename, explodedFiles);
                 }
             }
         }
