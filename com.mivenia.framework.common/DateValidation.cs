@@ -97,7 +97,7 @@ namespace com.mivenia.framework.common
                 case 11:
                     if (_day > 30)
                     {
-                        reason = string.Format("there is no 31th of {0}", NamoOfMonth());
+                        reason = string.Format("there is no 31th of {0}", NameOfMonth());
                         return false;
                         
                     }
@@ -130,7 +130,7 @@ namespace com.mivenia.framework.common
             return 29;
         }
 
-        public string NamoOfMonth()
+        public string NameOfMonth()
         {
             switch (_month)
             {
