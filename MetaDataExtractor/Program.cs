@@ -2,7 +2,6 @@ using NReco.VideoInfo;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using com.mivenia.video;
 using com.mivenia.framework.common.logging;
 
@@ -98,7 +97,7 @@ namespace MetaDataExtractor
 
         static void Main(string[] args)
         {
-            using (NoLogContext NoLogging = NoLogContext.Silence())
+            using (NoLogContext.Silence())
             {
                 if (args.Length == 1 || args.Length == 2)
                 {
