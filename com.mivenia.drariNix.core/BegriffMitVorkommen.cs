@@ -5,9 +5,6 @@ namespace com.mivenia.drariNix.core
     /// </summary>
     public class BegriffMitVorkommen
     {
-        private int anzahl;
-        private string text;
-
         public int AnzahlBilder { get; set; }
         public string Begriff { get; set; }
     }
