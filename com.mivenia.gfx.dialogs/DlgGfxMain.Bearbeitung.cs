@@ -874,10 +874,10 @@ namespace com.mivenia.gfx.dialogs
                         else {
                             // Die eigentlichen Brüche bearbeiten
                             try {
-                                double n2 = double.Parse(parts[0], CultureInfo.InvariantCulture);
-                                double d2 = double.Parse(parts[1], CultureInfo.InvariantCulture);
+                                double zaehler = double.Parse(parts[0], CultureInfo.InvariantCulture);
+                                double nenner = double.Parse(parts[1], CultureInfo.InvariantCulture);
 
-                                double result = Math.Round(n2 / d2, 2);
+                                double result = Math.Round(zaehler / nenner, 2);
 
                                 retVal = result.ToString(CultureInfo.InvariantCulture);
                                 if (retVal.Contains(",")) {

@@ -69,13 +69,13 @@ namespace com.mivenia.gfx.dialogs
                         IntPtr readTimeout;
                         IntPtr messageCount2;
                 
-                        Boolean rez3 = External.GetMailslotInfo(mh,
+                        Boolean infoRead = External.GetMailslotInfo(mh,
                                       out lpMaximumMessageSize,
                                       out nextSize,
                                       out messageCount,
                                       out readTimeout);
 
-                        if (!rez3)
+                        if (!infoRead)
                         {
                             throw new Exception("GetMailslotInfo nicht möglich");
                         }
@@ -88,14 +88,14 @@ namespace com.mivenia.gfx.dialogs
                             // Queried again for each message because nextSize describes only the
                             // message now at the head of the slot, and messages can differ in
                             // length.
-                            rez3 = External.GetMailslotInfo(mh,
+                            infoRead = External.GetMailslotInfo(mh,
                                       out lpMaximumMessageSize,
                                       out nextSize,
                                       out messageCount2,
                                       out readTimeout);
 
 
-                            if (!rez3)
+                            if (!infoRead)
                             {
                                 throw new Exception("GetMailslotInfo nicht möglich");
                             }
@@ -805,7 +805,7 @@ namespace com.mivenia.gfx.dialogs
         /// verwendet. so wird µ als Ã verwendet, das ich nicht darstellen kann.       
         /// </summary>
         /// <param name="stringFromMac"></param>        
-        private static string ConvertrStringFromMac(string stringFromMac)
+        private static string ConvertStringFromMac(string stringFromMac)
         {
             using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
             {
@@ -891,7 +891,7 @@ namespace com.mivenia.gfx.dialogs
                 stringForConversion = stringForConversion.Replace("~", "-");
 
 
-                stringForConversion = ConvertrStringFromMac(stringForConversion);
+                stringForConversion = ConvertStringFromMac(stringForConversion);
                 if (!_convertCodeNecessary)
                 {
                     // Without code page conversion, every character outside this list, spaces

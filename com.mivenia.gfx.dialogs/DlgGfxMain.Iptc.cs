@@ -525,7 +525,7 @@ namespace com.mivenia.gfx.dialogs
             string label = analyzer.GetTagByNameAndSectionIgnoreCase("Label", "XMP");
             if (!string.IsNullOrEmpty(label))
             {
-              label = ConvertrStringFromMac(label);
+              label = ConvertStringFromMac(label);
               if (kategorie.Length > 0)
               {
                 kategorie += "," + CleanString(label, 29);
@@ -538,12 +538,12 @@ namespace com.mivenia.gfx.dialogs
             aName = analyzer.GetTagByNameAndSectionIgnoreCase("Artist", "EXIF");
             if (!string.IsNullOrEmpty(aName))
             {
-              aName = ConvertrStringFromMac(aName);
+              aName = ConvertStringFromMac(aName);
             }
             string locationName = analyzer.GetTagByNameAndSectionIgnoreCase("Sub-Location", "IPTC");
             if (!string.IsNullOrEmpty(locationName))
             {
-              locationName = ConvertrStringFromMac(locationName);
+              locationName = ConvertStringFromMac(locationName);
               if (orte.Length > 0)
               {
                 orte += "," + CleanString(locationName, 64);

@@ -16,7 +16,7 @@ namespace com.mivenia.gfx.dialogs {
         /// a '#'-delimited reply. Returns false when no EXIF collection is found or when any
         /// exception occurs, and reply then keeps the ERROR# text.
         /// </summary>
-        private static bool FastGetExifDaza(string strFileIn, out string reply) {
+        private static bool FastGetExifData(string strFileIn, out string reply) {
 
             using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
             {
@@ -221,7 +221,7 @@ namespace com.mivenia.gfx.dialogs {
                         return true;
                     }
                 } catch (Exception ee) {
-                    Logger.Warn("Problem in FastGetExifDaza: " + ee.Message);
+                    Logger.Warn("Problem in FastGetExifData: " + ee.Message);
                 }
 
             }
@@ -258,7 +258,7 @@ namespace com.mivenia.gfx.dialogs {
                         // On success the reply is final and the full read, including GPS, is
                         // skipped. On false, reply holds the ERROR# text and execution falls
                         // through to a second, full read of the same file with ExifAnalyzer.
-                        if (FastGetExifDaza(fileName, out reply)) {
+                        if (FastGetExifData(fileName, out reply)) {
                             return 0;
                         }
                         Logger.Info("Schnelles EXIF Daten einlesen aus Datei " + fileName + " fehlgeschlagen. Retry... ");
@@ -433,7 +433,7 @@ namespace com.mivenia.gfx.dialogs {
                         }
                     }
 
-                    // Keep this layout in step with FastGetExifDaza. The "##" after ISO leaves the
+                    // Keep this layout in step with FastGetExifData. The "##" after ISO leaves the
                     // same empty field there, and callers read the fields by position.
                     reply =
                         strHersteller + "#" + strModell + "#" + strBlitz + "#" + strFarbe + "#" +
