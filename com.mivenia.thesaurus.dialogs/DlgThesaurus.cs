@@ -103,7 +103,7 @@ namespace com.mivenia.thesaurus.dialogs
             dst.Visible = true;
         }
 
-        private void ToggleTwoViewDiwsplay()
+        private void ToggleTwoViewDisplay()
         {
             _twoViewDisplay = !_twoViewDisplay;
             if (_twoViewDisplay)
@@ -187,7 +187,7 @@ namespace com.mivenia.thesaurus.dialogs
 
         private void TwoViewClick(object sender, EventArgs e)
         {
-            ToggleTwoViewDiwsplay();
+            ToggleTwoViewDisplay();
         }
 
         private void BtnBaumUmstrukturierenClick(object sender, EventArgs e)
