@@ -2,15 +2,10 @@
 
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using Atalasoft.Imaging;
 using Atalasoft.Imaging.Codec;
-using Atalasoft.Imaging.WinControls;
 using com.mivenia.administration.core;
-using com.mivenia.administration.dbcheck.Properties;
 using com.mivenia.framework.common.logging;
 using com.mivenia.framework.common.ui.XMessageBox;
 using com.mivenia.framework.common;

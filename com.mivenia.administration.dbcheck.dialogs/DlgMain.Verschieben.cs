@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using Atalasoft.Imaging;
 using com.mivenia.administration.core;
 using com.mivenia.framework.common;
 using com.mivenia.framework.common.logging;

@@ -1,23 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Data.Common;
-using System.Diagnostics;
-using System.Drawing;
 using System.Globalization;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
-using Atalasoft.Imaging;
-using Atalasoft.Imaging.Codec;
-using Atalasoft.Imaging.ImageProcessing;
-using Atalasoft.Imaging.WinControls;
 using com.mivenia.administration.core;
 using com.mivenia.framework.common.logging;
 using com.mivenia.framework.common.ui.XMessageBox;
 using com.mivenia.framework.common;
-using LogManager=com.mivenia.framework.common.logging.LogManager;
-using ThreadState=System.Threading.ThreadState;
 
 namespace com.mivenia.administration.dbcheck.dialogs
 {

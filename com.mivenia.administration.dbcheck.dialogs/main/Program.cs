@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using com.mivenia.administration.dbcheck.dialogs;
-using com.mivenia.framework.common;
 using com.mivenia.framework.common.logging;
 
 namespace com.mivenia.administration.dbcheck.main
