@@ -1,7 +1,4 @@
 using System;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
-using System.Security;
 using System.Globalization;
 using com.mivenia.framework.common.logging;
 
@@ -13,7 +10,7 @@ namespace com.mivenia.framework.common
 
         public static bool CheckEmailAddress(string address)
         {
-            using (var tracer = LogManager.GetTracer((Logger)))
+            using (LogManager.GetTracer(Logger))
             {
                 if (!string.IsNullOrEmpty(address))
                 {
@@ -72,10 +69,9 @@ namespace com.mivenia.framework.common
         /// </summary>
         public static string ToFilterDateTimeString(DateTime dt)
         {
-            using (var tracer = LogManager.GetTracer((Logger)))
+            using (LogManager.GetTracer(Logger))
             {
-                var ret = dt.ToShortDateString() + " " + dt.Hour + ":" + dt.Minute;
-                return ret;
+                return dt.ToShortDateString() + " " + dt.Hour + ":" + dt.Minute;
             }
         }
 
@@ -85,7 +81,7 @@ namespace com.mivenia.framework.common
         /// </summary>
         public static string UmwandlungFuerDateisystem(string filename)
         {
-            using (var tracer = LogManager.GetTracer((Logger)))
+            using (LogManager.GetTracer(Logger))
             {
                 var result = filename.Replace(' ', '_');
                 result = result.Replace('!', '_');
@@ -116,7 +112,7 @@ namespace com.mivenia.framework.common
 
         public static string EntferneUmlauteUndSonderzeichenUndNewlines(string msg)
         {
-            using (var tracer = LogManager.GetTracer((Logger)))
+            using (LogManager.GetTracer(Logger))
             {
                 var result = "";
                 if (msg != null)
@@ -134,7 +130,7 @@ namespace com.mivenia.framework.common
 
         public static string EntferneSonderzeichenUndNewlines(string msg)
         {
-            using (var tracer = LogManager.GetTracer((Logger)))
+            using (LogManager.GetTracer(Logger))
             {
                 var result = "";
                 if (msg != null)
@@ -149,7 +145,7 @@ namespace com.mivenia.framework.common
 
         public static string EntferneUmlaute(string msg)
         {
-            using (var tracer = LogManager.GetTracer((Logger)))
+            using (LogManager.GetTracer(Logger))
             {
                 var result = "";
                 if (msg != null)
@@ -171,7 +167,7 @@ namespace com.mivenia.framework.common
 
         public static string EntferneSonderzeichen(string msg)
         {
-            using (var tracer = LogManager.GetTracer((Logger)))
+            using (LogManager.GetTracer(Logger))
             {
                 var result = "";
                 if (msg != null)
@@ -191,7 +187,7 @@ namespace com.mivenia.framework.common
         /// </summary>
         public static string formatArguments(string format, params object[] parameters)
         {
-            using (var tracer = LogManager.GetTracer((Logger)))
+            using (LogManager.GetTracer(Logger))
             {
                 string result;
                 if (String.IsNullOrEmpty(format))
@@ -220,7 +216,7 @@ namespace com.mivenia.framework.common
         /// </summary>
         public static DateTime? UmwandelnZuDatum(string datumAlsStringIn)
         {
-            using (var tracer = LogManager.GetTracer((Logger)))
+            using (LogManager.GetTracer(Logger))
             {
                 var result = DateTime.MinValue;
 
