@@ -18,7 +18,7 @@ namespace com.mivenia.gfx.dialogs {
         /// </summary>
         private static bool FastGetExifData(string strFileIn, out string reply) {
 
-            using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // Assigned first so every path that returns false leaves this error text as the
                 // reply.
@@ -230,7 +230,7 @@ namespace com.mivenia.gfx.dialogs {
 
 
         private int DoGetExifData(string args, out string reply) {
-            using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // Assigned first so every early exit, including the argument check, hands back the
                 // error text through the out parameter.
@@ -465,7 +465,7 @@ namespace com.mivenia.gfx.dialogs {
         /// open this same dialog.
         /// </summary>
         private static void ShowDiagnose() {
-            using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 using (DlgDiagnose dia = new DlgDiagnose())
                 {
@@ -508,7 +508,7 @@ namespace com.mivenia.gfx.dialogs {
         /// </summary>
         private void SetFastExif(bool b) {
 
-            using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // The mode holds at once, for the request that reads it; off the UI thread the
                 // buttons and the registry follow through BeginInvoke on the status bar's thread.
@@ -546,14 +546,14 @@ namespace com.mivenia.gfx.dialogs {
 
         private void BtnSpeedClick(object sender, EventArgs e) {
 
-            using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 SetFastExif(true);
             }
         }
 
         private void BtnNoSpeedClick(object sender, EventArgs e) {
-            using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 SetFastExif(false);
             }
@@ -564,14 +564,14 @@ namespace com.mivenia.gfx.dialogs {
         #region EventHandler for DetailWindow
 
         public void EnableMeta() {
-            using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 btnShowMetadata.Visible = true;
             }
         }
 
         private void BtnShowMetadataClick(object sender, EventArgs e) {
-            using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // Reads the file at _currentImagePath again rather than reusing data from the last
                 // EXIF request.
@@ -595,7 +595,7 @@ namespace com.mivenia.gfx.dialogs {
 
         #region Handle Charset Selection of Tags
         private void ComboCharsetSelectedIndexChanged(object sender, EventArgs e) {
-            using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // The charset is set through the static ExifAnalyzer.SetCharacterSet, not on an
                 // instance. The text box then replaces the combo box to show the choice.
@@ -615,7 +615,7 @@ namespace com.mivenia.gfx.dialogs {
         #endregion
 
         private void OnToolbarButtonMessageboxClick(object sender, EventArgs e) {
-            using (com.mivenia.framework.common.logging.LogManager.Tracer tracer = com.mivenia.framework.common.logging.LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 com.mivenia.framework.common.ui.XMessageBox.XMessageBoxManager manager = new com.mivenia.framework.common.ui.XMessageBox.XMessageBoxManager();
 

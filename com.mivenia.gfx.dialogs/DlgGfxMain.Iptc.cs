@@ -1,9 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Web;
-using System.Windows.Forms;
 using System.Xml;
 
 using com.mivenia.framework.common;
@@ -67,7 +63,7 @@ namespace com.mivenia.gfx.dialogs
                                   string strKategorien, string strAutorname, string strTitel, string strRechte, string strQuelle, string strObjektname, string strErstellungsdatum, string strOrte,
                                   string strStaat, string strLand, string strAuftraggeberCode, string strCopyrightVermerk, string strDringlichkeit)
     {
-      using (LogManager.Tracer tracer = LogManager.GetTracer(Logger))
+      using (LogManager.GetTracer(Logger))
       {
         if (File.Exists(fileNameSrc) == false)
         {
@@ -301,7 +297,7 @@ namespace com.mivenia.gfx.dialogs
     /// <param name="separator">Trennzeichen bei multiplen Einträgen</param>
     private static string GetExtendedProperty(Shell32.ShellFolderItem item, int idItem, char separator)
     {
-      using (LogManager.Tracer tracer = LogManager.GetTracer(Logger))
+      using (LogManager.GetTracer(Logger))
       {
         string result = "";
 
@@ -361,7 +357,7 @@ namespace com.mivenia.gfx.dialogs
     /// </summary>
     private bool GetFileInfos(string fileName)
     {
-      using (LogManager.Tracer tracer = LogManager.GetTracer(Logger))
+      using (LogManager.GetTracer(Logger))
       {
         try
         {
@@ -399,7 +395,7 @@ namespace com.mivenia.gfx.dialogs
     /// </summary>
     private static string CorrectPersonName(string name)
     {
-      using (LogManager.Tracer tracer = LogManager.GetTracer(Logger))
+      using (LogManager.GetTracer(Logger))
       {
         if (string.IsNullOrEmpty(name))
         {
@@ -455,7 +451,7 @@ namespace com.mivenia.gfx.dialogs
     /// <param name="reply">Die durch '#' getrennten Felder oder eine Fehlermeldung</param>
     private int DoGetIptcData(string args, out string reply)
     {
-      using (LogManager.Tracer tracer = LogManager.GetTracer(Logger))
+      using (LogManager.GetTracer(Logger))
       {
         reply = "ERROR# - Fehler beim Ermitteln der IPTC-Daten." +
                 "Details finden Sie in der Diagnose des Gfx-Kernels.";

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Text;
 using com.mivenia.framework.common;
 using com.mivenia.framework.common.logging;
@@ -14,7 +13,6 @@ using Atalasoft.Imaging.ImageProcessing;
 using Atalasoft.Imaging.ImageProcessing.Channels;
 using Atalasoft.Imaging.ImageProcessing.Transforms;
 using Atalasoft.Imaging.Metadata;
-using Atalasoft.Imaging.WinControls;
 
 namespace com.mivenia.gfx.dialogs
 {

@@ -2,9 +2,7 @@ namespace com.mivenia.gfx.dialogs
 {
 	using System;
 	using System.ComponentModel;
-	using System.Drawing;
 	using System.IO;
-	using System.IO.Compression;
 	using System.Reflection;
 	using System.Runtime.InteropServices;
 	using System.Text;
@@ -12,11 +10,9 @@ namespace com.mivenia.gfx.dialogs
 	using com.mivenia.framework.common;
 	using com.mivenia.framework.common.logging;
 	using com.mivenia.framework.common.ui.XMessageBox;
-	using com.mivenia.gfx.main;
 	using com.mivenia.metadata;
 	using Microsoft.Win32;
 
-	using Atalasoft.Imaging;
 	using Atalasoft.Imaging.Codec;
 
 	/// <summary>
