@@ -9,13 +9,9 @@ namespace com.mivenia.thesaurus.dialogs
     using System.IO;
     using System.Windows.Forms;
 
-    using com.mivenia.framework.common;
     using com.mivenia.framework.common.logging;
-    using com.mivenia.framework.common.ui;
     using com.mivenia.framework.common.ui.XMessageBox;
     using com.mivenia.thesaurus.code;
-    using com.mivenia.thesaurusCore.code;
-    using com.mivenia.thesaurusCore.mivenia.dal;
 
     #endregion
 
