@@ -1,5 +1,3 @@
-using System.Windows.Forms;
-using com.mivenia.framework.common.logging;
 
 namespace com.mivenia.video.dialogs {
     /// <summary>

@@ -10,7 +10,6 @@ using com.mivenia.framework.common;
 using com.mivenia.framework.common.logging;
 using com.mivenia.framework.common.ui.XMessageBox;
 using com.mivenia.transfer.tools;
-using com.mivenia.video.Properties;
 
 namespace com.mivenia.video.dialogs
 {

@@ -1,8 +1,6 @@
-using com.mivenia.framework.common;
 using com.mivenia.framework.common.logging;
 using com.mivenia.video.dialogs;
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 
