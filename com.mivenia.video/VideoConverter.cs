@@ -6,7 +6,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using NReco.VideoConverter;
 using NReco.VideoInfo;
-using System.Diagnostics;
 using System.Globalization;
 using com.mivenia.framework.common;
 using com.mivenia.framework.common.logging;
