@@ -34,7 +34,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
         /// <summary>Anzahl der max. Dateien bei FAT32</summary>
         public const int AnzahlDateienFat32 = 65534;
         /// <summary>Anzahl der max. Dateien bei NTFS</summary>
-        public const long AnzahDateienNtfs = 4294967295;
+        public const long AnzahlDateienNtfs = 4294967295;
 
 
         /// <summary>

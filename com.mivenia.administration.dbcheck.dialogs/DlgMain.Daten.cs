@@ -26,7 +26,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
         /// <summary>Marks a picture folder in the list whose objects go to the other folders.</summary>
         private const string ToDeleteMarker = "--> ";
         private const int MaxCountObjects = DiskInspector.AnzahlDateienFat32;
-        private const long MaxCountObjectsNtfs = DiskInspector.AnzahDateienNtfs;
+        private const long MaxCountObjectsNtfs = DiskInspector.AnzahlDateienNtfs;
 
         private readonly BackgroundWorker _threadCheck = new BackgroundWorker { WorkerSupportsCancellation = true };
         private readonly BackgroundWorker _threadCount = new BackgroundWorker { WorkerSupportsCancellation = true };
@@ -44,7 +44,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
         private bool _dbDirectoriesChanged;
         private bool _chkThumbnailsOnly;
         private bool _chkThumbnailsOnlyBackup;
-        private bool _tranferModeCopyFiles;
+        private bool _transferModeCopyFiles;
         private bool _showVorschauDoppelte = true;
         private bool _showVorschauUeberfluessige = true;
         private bool _zaehlungWiederholen;

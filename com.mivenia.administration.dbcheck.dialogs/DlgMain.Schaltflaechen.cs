@@ -49,7 +49,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 							// move loop, because CheckedItems must not change while it is being
 							// enumerated. If a move throws, the entries moved before it are still
 							// removed.
-							var lstToRemoveFilenanes = new List<string>();
+							var lstToRemoveFilenames = new List<string>();
 
 							try
 							{
@@ -81,7 +81,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 										DiskInspector.MoveFile(filename,
 															 targetFileName);
 									}
-									lstToRemoveFilenanes.Add(filename);
+									lstToRemoveFilenames.Add(filename);
 								}
 							}
 							catch (Exception exception)
@@ -96,7 +96,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 							}
 							finally
 							{
-								foreach (string filename in lstToRemoveFilenanes)
+								foreach (string filename in lstToRemoveFilenames)
 								{
 									_lstUnknownFiles.Remove(filename);
 									RemoveDoppelteDatei(filename);
@@ -160,7 +160,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 					{
 						lblDatenbankBeschreibung.Text = "";
 
-						var lstToRemoveFilenanes = new List<string>();
+						var lstToRemoveFilenames = new List<string>();
 
 						foreach (string filename in chkLstFehlende.CheckedItems)
 						{
@@ -188,10 +188,10 @@ namespace com.mivenia.administration.dbcheck.dialogs
 							}
 							// The name is dropped from the missing list even when its id could not
 							// be parsed or was 0.
-							lstToRemoveFilenanes.Add(filename);
+							lstToRemoveFilenames.Add(filename);
 						}
 
-						foreach (var filename in lstToRemoveFilenanes)
+						foreach (var filename in lstToRemoveFilenames)
 						{
 							_lstMissingImages.Remove(filename);
 						}

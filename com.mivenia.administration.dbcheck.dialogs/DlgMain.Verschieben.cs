@@ -597,7 +597,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 					_bytesTotalForCopyOrMove   = 0;
 					_bytesToMove = 0;
 					_bytesAvailableForCopyOrMove        = DiskInspector.GetTotalFreeSpace(_destinationPathForCopyOrMove, DiskInspector.DataUnit.Bytes);
-					_tranferModeCopyFiles     = false;
+					_transferModeCopyFiles     = false;
 					// The thumbnails-only setting is saved and turned off for a move, so that
 					// complete objects are moved; the backup is used to restore it afterwards.
 					_chkThumbnailsOnlyBackup           = _chkThumbnailsOnly;
@@ -631,7 +631,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
 						_bytesTotalForCopyOrMove   = 0;
 						_bytesToMove = 0;
 						_bytesAvailableForCopyOrMove        = DiskInspector.GetTotalFreeSpace(_destinationPathForCopyOrMove, DiskInspector.DataUnit.Bytes);
-						_tranferModeCopyFiles     = true;
+						_transferModeCopyFiles     = true;
 						ShowProgress();
 						_threadMove.RunWorkerAsync();
 					}

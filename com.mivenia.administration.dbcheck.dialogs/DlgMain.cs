@@ -194,8 +194,8 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 // The first call, with true, only fills the byte totals. The second call below,
                 // with false, performs the transfer. Both must get the same destination and
                 // mode, otherwise the space check does not match what is actually written.
-                TransferMarkedFiles(_destinationPathForCopyOrMove, true, _tranferModeCopyFiles, ref _bytesTotalForCopyOrMove, ref _bytesToMove);
-                if (_tranferModeCopyFiles)
+                TransferMarkedFiles(_destinationPathForCopyOrMove, true, _transferModeCopyFiles, ref _bytesTotalForCopyOrMove, ref _bytesToMove);
+                if (_transferModeCopyFiles)
                 {
                     // Copying needs room for all marked bytes. Moving is checked against
                     // _bytesToMove only, because data that stays on the same drive needs no extra
@@ -227,7 +227,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
                     }
                 }
 
-                if (_tranferModeCopyFiles)
+                if (_transferModeCopyFiles)
                 {
                     Logger.Info("Kopiere markierte Objekte, benötigter Speicher: " + _bytesTotalForCopyOrMove);
                 }
@@ -236,7 +236,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
                     Logger.Info("Verschiebe markierte Objekte, benötigter Speicher: " + _bytesToMove);
                 }
 
-                TransferMarkedFiles(_destinationPathForCopyOrMove, false, _tranferModeCopyFiles, ref _bytesTotalForCopyOrMove, ref _bytesToMove);
+                TransferMarkedFiles(_destinationPathForCopyOrMove, false, _transferModeCopyFiles, ref _bytesTotalForCopyOrMove, ref _bytesToMove);
             }
         }
 
