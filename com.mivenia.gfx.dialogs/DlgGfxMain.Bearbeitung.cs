@@ -345,9 +345,9 @@ namespace com.mivenia.gfx.dialogs
                     return FunctionCodeIpcError;
                 }
 
-                String source1 = args.Substring(0, delimiterPos);
+                String imageSource = args.Substring(0, delimiterPos);
 
-				Logger.Info("Quelle: " + source1);
+				Logger.Info("Quelle: " + imageSource);
 
                 args = NextArg(args, ref delimiterPos);
                 if (delimiterPos == -1)
@@ -384,8 +384,8 @@ namespace com.mivenia.gfx.dialogs
                 {
                     return FunctionCodeIpcError;
                 }
-                String mapCori = args.Substring(0, delimiterPos);
-				Logger.Info("Staat: " + mapCori);
+                String state = args.Substring(0, delimiterPos);
+				Logger.Info("Staat: " + state);
 
                 args = NextArg(args, ref delimiterPos);
                 if (delimiterPos == -1)
@@ -393,8 +393,8 @@ namespace com.mivenia.gfx.dialogs
                     return FunctionCodeIpcError;
                 }
 
-                String mapCorj = args.Substring(0, delimiterPos);
-				Logger.Info("Land: " + mapCorj);
+                String country = args.Substring(0, delimiterPos);
+				Logger.Info("Land: " + country);
 
                 args = NextArg(args, ref delimiterPos);
                 if (delimiterPos == -1)
@@ -412,9 +412,9 @@ namespace com.mivenia.gfx.dialogs
                     return FunctionCodeIpcError;
                 }
 
-                String credicCopyright = args.Substring(0, delimiterPos);
+                String copyrightVermerk = args.Substring(0, delimiterPos);
 
-                Logger.Info("CopyrightVermerk: " + credicCopyright);
+                Logger.Info("CopyrightVermerk: " + copyrightVermerk);
 
                 args = NextArg(args, ref delimiterPos);
                 if (delimiterPos == -1)
@@ -440,14 +440,14 @@ namespace com.mivenia.gfx.dialogs
                         credit,
                         title,
                         copyrightNotice,
-                        source1,
+                        imageSource,
                         objectName,
                         dateCreated,
                         city,
-                        mapCori,
-                        mapCorj,
+                        state,
+                        country,
                         provNumberJobTicket,
-                        credicCopyright,
+                        copyrightVermerk,
                         urgency
                     );
 
@@ -670,8 +670,8 @@ namespace com.mivenia.gfx.dialogs
                     // Mit den Pos-Parametern?
                     if (posX > 0 || posY > 0) {
                         int iWidthX = _imageViewer.Image.Width * posX / 100;
-                        int iHigthY = _imageViewer.Image.Height * posY / 100;
-                        parameters.Position = new Point(iWidthX, iHigthY);
+                        int iHeightY = _imageViewer.Image.Height * posY / 100;
+                        parameters.Position = new Point(iWidthX, iHeightY);
                     }
                     else {
 						
@@ -681,9 +681,9 @@ namespace com.mivenia.gfx.dialogs
                             parameters.Position = new Point(positionX, positionY);
                         }
                         if (wahl == 2 || wahl == 5 || wahl == 8) {
-                            int positionMittelY = Convert.ToInt32(((_imageViewer.Image.Width) - size.Width) / 2);
-                            int positionMittel = parameters.Position.Y;
-                            parameters.Position = new Point(positionMittelY, positionMittel);
+                            int positionMittelX = Convert.ToInt32(((_imageViewer.Image.Width) - size.Width) / 2);
+                            int positionY = parameters.Position.Y;
+                            parameters.Position = new Point(positionMittelX, positionY);
                         }
 
                         if (wahl == 4 || wahl == 5 || wahl == 6) {
@@ -703,9 +703,9 @@ namespace com.mivenia.gfx.dialogs
                     canvas.FontQuality = TextParameters.FontQuality;//use this wile measuring text size
                     
                     TextFormat fmt = parameters.GetTextFormat();
-                    int back1 = Convert.ToInt32(back);
+                    int background = Convert.ToInt32(back);
                     Color paramback;
-                    switch (back1) {
+                    switch (background) {
                     case 1:
                         paramback = Color.White;
                         break;

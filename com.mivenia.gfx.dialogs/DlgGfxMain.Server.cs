@@ -39,7 +39,7 @@ namespace com.mivenia.gfx.dialogs
         /// </summary>
         private void ServerTransaction()
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // A maximum message size of 0 accepts messages of any size, and a read timeout of
                 // -1 waits without limit. Reads happen only after GetMailslotInfo has reported
@@ -130,7 +130,7 @@ namespace com.mivenia.gfx.dialogs
                                 result = "Error";
                             }
 
-                            if (funcCode == 4)
+                            if (funcCode == FunctionCodeShutdown)
                             {
                                 if (!IsKeepAlive())
                                 {
@@ -247,7 +247,7 @@ namespace com.mivenia.gfx.dialogs
 
         public static void ShowOnlineHelp(string topic)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 //  Pfad des GFX (mivenia.exe)
                 string outPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
@@ -269,7 +269,7 @@ namespace com.mivenia.gfx.dialogs
         /// <param name="path"></param>
         private void OpenImage(string path)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 if (!File.Exists(path))
                 {
@@ -356,7 +356,7 @@ namespace com.mivenia.gfx.dialogs
 
         private static bool RepairTiffWithMissingTag(string tifImageFileName)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 if (!File.Exists(tifImageFileName))
                 {
@@ -408,7 +408,7 @@ namespace com.mivenia.gfx.dialogs
 
         private static IEnumerable<Image> GetAllPages(string file)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 var allPages = new List<Image>();
 
@@ -434,7 +434,7 @@ namespace com.mivenia.gfx.dialogs
 
         private static string GetExifDataString(TiffTag exif)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 string tmp = "";
                 if (exif.Data.GetType().IsArray)
@@ -487,7 +487,7 @@ namespace com.mivenia.gfx.dialogs
         /// <returns></returns>
         private bool HasNextArg(string args, int idx)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // idx + 1 must not exceed args.Length, otherwise Substring throws. The changed idx
                 // stays local to this method.
@@ -507,7 +507,7 @@ namespace com.mivenia.gfx.dialogs
         /// <returns></returns>
         private string NextArg(string args, ref int idx)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // Returns everything after position idx, not a single argument. On return idx is
                 // the position of the next '#' inside that returned remainder, not inside args, or
@@ -539,11 +539,11 @@ namespace com.mivenia.gfx.dialogs
         /// <returns></returns>
         private static int ServerCall(string pszRequest, out string args)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // byte *belegung liegt an der Codierung in IPC.CALL() Java_IPC.CALL()
                 string input = pszRequest;
-                int retCode = 5; // Funktion im Zweifel unbekannt, daher immer die Antwort "codeIErr".
+                int retCode = FunctionCodeUnknown; // Funktion im Zweifel unbekannt, daher immer die Antwort "codeIErr".
                 args = "";
 
                 // Only the first '#' splits the request. The text before it selects the function,
@@ -565,12 +565,12 @@ namespace com.mivenia.gfx.dialogs
                 {
                     case ServerCallZoom: //<fCode>#<width>#<height>
 
-                        retCode = 0;
+                        retCode = FunctionCodeZoom;
                         break;
 
                     case ServerCallGetImageAttributes: // fCode, <ohne Argumente> 
 
-                        retCode = 1;
+                        retCode = FunctionCodeGetImageAttributes;
                         break;
 
                     case ServerCallGetImageHasGPSData: // fCode, ohne Argumente
@@ -584,42 +584,42 @@ namespace com.mivenia.gfx.dialogs
 
                     case ServerCallGetImageattributesAndZoom: //<fCode>#<width>#<height>
 
-                        retCode = 2;
+                        retCode = FunctionCodeGetimageattributesandzoom;
                         break;
 
                     case ServerCallRotate: //<fCode>#<type>
 
-                        retCode = 3;
+                        retCode = FunctionCodeRotate;
                         break;
 
                     case ServerCallAnnotate: //<fCode>#<text>#<FlexibleAnnotation>
 
-                        retCode = 6;
+                        retCode = FunctionCodeAnnotate;
                         break;
 
                     case ServerCallCvtTif: //<fCode>#srcName#desName#procList
 
-                        retCode = 7;
+                        retCode = FunctionCodeCvtTif;
                         break;
 
                     case ServerCallCvtRaw: //<fCode>#filename
 
-                        retCode = 10;
+                        retCode = FunctionCodeCvtRaw;
                         break;
 
                     case ServerCallIptc: //<fCode>#portion#data
 
-                        retCode = 8;
+                        retCode = FunctionCodeWriteIptc;
                         break;
 
                     case ServerCallShutdown: //<fCode>
 
-                        retCode = 4;
+                        retCode = FunctionCodeShutdown;
                         break;
 
                     case ServerCallGetExif: // funktionCode
 
-                        retCode = 9;
+                        retCode = FunctionCodeGetExifData;
                         break;
 
                     case ServerCallGetIptc:
@@ -629,7 +629,7 @@ namespace com.mivenia.gfx.dialogs
 
                     default:
                         Logger.Warn("Unbekannte Serverfunktion aufgerufen: " + function);
-                        retCode = 5;
+                        retCode = FunctionCodeUnknown;
                         break;
                 }
 
@@ -646,7 +646,7 @@ namespace com.mivenia.gfx.dialogs
         /// <returns></returns>
         private int Answer(int request, string args, out string reply)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 reply = "Error: Generic!";
 
@@ -655,21 +655,21 @@ namespace com.mivenia.gfx.dialogs
 
                 switch (request)
                 {
-                    case 0: return DoZoom(args, out reply);
-                    case 1: return DoGetImageAttributes(args, out reply);
+                    case FunctionCodeZoom: return DoZoom(args, out reply);
+                    case FunctionCodeGetImageAttributes: return DoGetImageAttributes(args, out reply);
                     case FunctionCodegetImageHasGPSData: return DoGetImageHasGPSData(args, out reply);
                     case FunctionCodetimeshiftExif: return DoTimeshiftExif(args, out reply);
-                    case 2: return DoGetImageAttribsAndZoom(args, out reply);
-                    case 3: return DoRotate(args, out reply);
-                    case 7: return DoConvertTif(args, out reply);
-                    case 10: return DoConvertRaw(args, out reply);
-                    case 6: return DoAnnotate(args, out reply);
-                    case 8: return DoWriteIptc(args, out reply);
-                    case 9: return DoGetExifData(args, out reply);
+                    case FunctionCodeGetimageattributesandzoom: return DoGetImageAttribsAndZoom(args, out reply);
+                    case FunctionCodeRotate: return DoRotate(args, out reply);
+                    case FunctionCodeCvtTif: return DoConvertTif(args, out reply);
+                    case FunctionCodeCvtRaw: return DoConvertRaw(args, out reply);
+                    case FunctionCodeAnnotate: return DoAnnotate(args, out reply);
+                    case FunctionCodeWriteIptc: return DoWriteIptc(args, out reply);
+                    case FunctionCodeGetExifData: return DoGetExifData(args, out reply);
                     case FunctionCodeGetIptcData: return DoGetIptcData(args, out reply);
-                    // Shutdown needs no work here; the server loop acts on code 4, and the reply
+                    // Shutdown needs no work here; the server loop acts on it, and the reply
                     // keeps the "Error: Generic!" default.
-                    case 4: return 4;
+                    case FunctionCodeShutdown: return FunctionCodeShutdown;
                 }
 
                 return FunctionCodeIpcError;
@@ -687,7 +687,7 @@ namespace com.mivenia.gfx.dialogs
         /// <returns>string der dd.mm.yyyy (auch mit führenden Nullen) enthält</returns>
         private static string ConvertDate(DateTime d)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // Invariant culture keeps the digits independent of the thread culture. Day and
                 // month are padded to two digits and the year is not: day 5 and month 3 give
@@ -718,7 +718,7 @@ namespace com.mivenia.gfx.dialogs
         /// <returns>string der hh:mm:ss (auch mit führenden Nullen) enthält</returns>
         private static string ConvertTime(DateTime d)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // Example: 9 h 5 min 7 s gives "09:05:07". Hours come from DateTime.Hour and run
                 // from 0 to 23.
@@ -754,7 +754,7 @@ namespace com.mivenia.gfx.dialogs
         /// <returns>ggT</returns>
         private static int GgT(int a, int b)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // Subtraction form of Euclid. Both numbers must be greater than zero, since with a
                 // zero the loop does not end. Example: GgT(12, 18): 18 - 12 = 6, then 12 - 6 = 6,
@@ -776,7 +776,7 @@ namespace com.mivenia.gfx.dialogs
 
         private static string ConvertCodePage(string stringForConversion, Encoding codepageSource, Encoding codepageDestination)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 var stringConverted = "";
 
@@ -806,7 +806,7 @@ namespace com.mivenia.gfx.dialogs
         /// <param name="stringFromMac"></param>        
         private static string ConvertStringFromMac(string stringFromMac)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 stringFromMac = stringFromMac.Replace("Ã„", "Ä");
                 stringFromMac = stringFromMac.Replace("Ã¤", "ä");
@@ -859,7 +859,7 @@ namespace com.mivenia.gfx.dialogs
         /// <returns></returns>
         private static string CleanString(string read, int maxLen)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 string stringForConversion = read;
 
@@ -918,7 +918,7 @@ namespace com.mivenia.gfx.dialogs
         /// <param name="strIn"></param>
         private static string UncRemoveDoubleSlashes(string strIn)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // Every double backslash is halved, the leading one included, so one backslash is
                 // put back in front. Example: "\\server\\share" becomes "\\server\share". A path
@@ -940,7 +940,7 @@ namespace com.mivenia.gfx.dialogs
         {
             get
             {
-                using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+                using (LogManager.GetTracer(Logger))
                 {
                     return _networkConnectionAvailability.IsOnline;
                 }
@@ -961,7 +961,7 @@ namespace com.mivenia.gfx.dialogs
         /// <returns></returns>
         private static Size Resample(int newX, int newY, int curX, int curY)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 if (newX == 0 && newY == 0)
                 {
@@ -1021,7 +1021,7 @@ namespace com.mivenia.gfx.dialogs
         /// <returns></returns>
         private static TiffTag GetTagWithId(int id, IEnumerable col)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // The query casts every element to TiffTag, so the collection must hold only tags.
                 // No match gives null.
@@ -1039,7 +1039,7 @@ namespace com.mivenia.gfx.dialogs
         /// <param name="col"></param>
         private static void MergeTagInto(TiffTag tag, TiffTagCollection col)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 TiffTag t = GetTagWithId(tag.ID, col);
 
@@ -1065,7 +1065,7 @@ namespace com.mivenia.gfx.dialogs
         /// <param name="data"></param>
         private static void AddIptc(ref IptcCollection iptc, int section, int id, int index, string data)
         {
-            using (LogManager.Tracer trc = LogManager.GetTracer(Logger))
+            using (LogManager.GetTracer(Logger))
             {
                 // Values that are empty after trimming are not added, and others are stored
                 // trimmed. data must not be null.
