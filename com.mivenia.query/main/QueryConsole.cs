@@ -66,12 +66,12 @@ namespace com.mivenia.query.main
                 using (LogManager.GetTracer(Logger))
                 {
                     string rootDocDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-                    string QueryDocs = Path.Combine(rootDocDir, "lorneRaResults");
-                    if (!Directory.Exists(QueryDocs))
+                    string queryDocs = Path.Combine(rootDocDir, "lorneRaResults");
+                    if (!Directory.Exists(queryDocs))
                     {
-                        Directory.CreateDirectory(QueryDocs);
+                        Directory.CreateDirectory(queryDocs);
                     }
-                    return QueryDocs;
+                    return queryDocs;
                 }
             }
         }
@@ -162,11 +162,11 @@ namespace com.mivenia.query.main
         {
             using (LogManager.GetTracer(Logger))
             {
-                var rtv = v.Replace("#", Environment.NewLine);
-                rtv = rtv.Trim();
-                rtv = rtv.Replace("  ", " ");
+                var unflat = v.Replace("#", Environment.NewLine);
+                unflat = unflat.Trim();
+                unflat = unflat.Replace("  ", " ");
 
-                return rtv;
+                return unflat;
             }
         }
 
