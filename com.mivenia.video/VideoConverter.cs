@@ -621,8 +621,8 @@ namespace com.mivenia.video
         {
             // The trackbar value is scaled into the duration. For example, 50 of 100 on a 10 s
             // clip gives 5,000,000 µs, shown as "00:00:05:000".
-            var positionInMicoSeconds = (long)Math.Round(1.0 * value / maxvalue * DurationInMicroSeconds);
-            return PositionToString(positionInMicoSeconds);
+            var positionInMicroSeconds = (long)Math.Round(1.0 * value / maxvalue * DurationInMicroSeconds);
+            return PositionToString(positionInMicroSeconds);
         }
 
         // Called to end the thread because of errors
