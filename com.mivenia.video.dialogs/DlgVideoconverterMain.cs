@@ -93,7 +93,7 @@ namespace com.mivenia.video.dialogs
 		{
 			using (LogManager.GetTracer(Logger))
 			{
-				Logger.Info("Start ohne Argumente");
+				Logger.Info(DialogConstans.StartOhneArgumente);
 				Init();
 			}
 		}
@@ -102,7 +102,7 @@ namespace com.mivenia.video.dialogs
 		{
 			using (LogManager.GetTracer(Logger))
 			{
-				Logger.InfoFormat("Start mit Datei '{0}'", file);
+				Logger.InfoFormat(DialogConstans.StartMitDatei, file);
 				Init();
 				_fileGiven = file;
 			}
@@ -112,7 +112,7 @@ namespace com.mivenia.video.dialogs
 		{
 			using (LogManager.GetTracer(Logger))
 			{
-				Logger.InfoFormat("Start mit Datei '{0}' und Optionen '{1}'", file, options);
+				Logger.InfoFormat(DialogConstans.StartMitDateiUndOptionen, file, options);
 				Init();
 				_fileGiven = file;
 				// Set after Init and before Load, so the mode and the grep flags are fixed before
@@ -136,7 +136,7 @@ namespace com.mivenia.video.dialogs
 				// Read before any video is opened. The property is static, so it applies to every
 				// VideoConverter instance.
 				VideoConverter.IgnoreAutorotate =
-					RegistryAccessor.HKCUReadBool("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "IgnoreAutorotate", false);
+					RegistryAccessor.HKCUReadBool(DialogConstans.PicdbRegistryKey, DialogConstans.RegKeyIgnoreAutorotate, false);
 			}
 		}
 
@@ -172,7 +172,7 @@ namespace com.mivenia.video.dialogs
 				// still running.
 				if (_operationsAllowed == false && _applicationMode != ApplicationMode.Standard)
 				{
-					SaveErrorFile("Abbruch ohne Operation.");
+					SaveErrorFile(DialogConstans.AbbruchDurchDenBenutzer);
 					Environment.ExitCode = 1;
 				}
              
@@ -180,7 +180,7 @@ namespace com.mivenia.video.dialogs
 				// detection set it before they start.
 				if (_applicationMode == ApplicationMode.Grep && _imageSaved == false)
 				{
-					SaveErrorFile("Konnte Thumbnail nicht erzeugen.");
+					SaveErrorFile(DialogConstans.KonnteThumbnailNichtErzeugen);
 					Environment.ExitCode = 1;
 				}
 
@@ -192,7 +192,7 @@ namespace com.mivenia.video.dialogs
 
 				if (_silentGrep == false && _applicationMode != ApplicationMode.Standard)
 				{
-					SaveErrorFile("Abbruch ohne Operation.");
+					SaveErrorFile(DialogConstans.AbbruchDurchDenBenutzer);
 					Environment.ExitCode = 1;
 				}
 
@@ -349,11 +349,11 @@ namespace com.mivenia.video.dialogs
 					{
 						SetOptionsForGrepMode();
 					}
-					if (_options.Contains("editmode"))
+					if (_options.Contains(DialogConstans.ModeEdit))
 					{
 						_applicationMode = ApplicationMode.Edit;
 					}
-					if (_options.Contains("standard"))
+					if (_options.Contains(DialogConstans.ModeStandard))
 					{
 						_applicationMode = ApplicationMode.Standard;
 					}
@@ -491,7 +491,7 @@ namespace com.mivenia.video.dialogs
 
 		private void DoAutoProcessingGrepModeConvert4Web()
 		{
-			bool appleCompat = RegistryAccessor.HKCUReadBool("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "AppleCompatibility", false);
+			bool appleCompat = RegistryAccessor.HKCUReadBool(DialogConstans.PicdbRegistryKey, DialogConstans.RegKeyAppleCompatibility, false);
 			var result = _videoConverterOperations.Convert2Mp4ForWeb(_fileGiven, _convert4WebOption,appleCompat);
 			if (string.IsNullOrEmpty(result) == false)
 			{
@@ -553,25 +553,25 @@ namespace com.mivenia.video.dialogs
 		private void SetOptionsForGrepMode()
 		{
 			_applicationMode = ApplicationMode.Grep;
-			_silentGrep = _options.Contains("silent");
+			_silentGrep = _options.Contains(DialogConstans.OperationSilent);
 			GrepModeConvert4Web();
 			// Only one batch operation is taken. Rotation wins over explode, and explode wins over
 			// scene change detection. "rotateleft" is tested before "rotateright".
-			if (_options.Contains("rotateleft"))
+			if (_options.Contains(DialogConstans.OperationRotateLeft))
 			{
 				_rotate = -90;
 			}
-			else if (_options.Contains("rotateright"))
+			else if (_options.Contains(DialogConstans.OperationRotateRight))
 			{
 				_rotate = 90;
 			}
-			else if (_options.Contains("explode"))
+			else if (_options.Contains(DialogConstans.OperationExplode))
 			{
-				_numParts = FindIntValueForParam("explode");
+				_numParts = FindIntValueForParam(DialogConstans.OperationExplode);
 			}
-			else if (_options.Contains("scenechangedetection"))
+			else if (_options.Contains(DialogConstans.OperationSceneChangeDetection))
 			{
-				_threshold = FindIntValueForParam("scenechangedetection");
+				_threshold = FindIntValueForParam(DialogConstans.OperationSceneChangeDetection);
 			}
 		}
 
@@ -595,8 +595,8 @@ namespace com.mivenia.video.dialogs
 		{
 			// The first array entry found anywhere in the options becomes the preset. With no
 			// match, "medium" stays.
-			_convert4Web = _options.Contains("convert4web");
-			if (_options.Contains("convert4web"))
+			_convert4Web = _options.Contains(DialogConstans.OperationConvert4Web);
+			if (_options.Contains(DialogConstans.OperationConvert4Web))
 			{
 				for (int i = 0; i < _convert4WebOptions.Length; i++)
 				{
@@ -741,29 +741,29 @@ namespace com.mivenia.video.dialogs
 					}
 					catch (ArgumentException argExc)
 					{
-						var txt = string.Format("Konnte Datei '{0}' nicht lesen weil: {1}", fileName, argExc.Message);
+						var txt = string.Format(DialogConstans.KonnteDateiNichtOeffnen, fileName, argExc.Message);
 						Logger.Error(txt);
 						if (_silentGrep == false)
 						{
-							XMessageBox.Show(this, txt, "Fehler beim Öffnen", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+							XMessageBox.Show(this, txt, DialogConstans.FehlerBeimOeffnen, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						}
 					}
 					catch (FileNotFoundException fileNotFound)
 					{
-						var txt = string.Format("Konnte Datei '{0}' nicht lesen weil: {1}", fileName, fileNotFound.Message);
+						var txt = string.Format(DialogConstans.KonnteDateiNichtOeffnen, fileName, fileNotFound.Message);
 						Logger.Error(txt);
 						if (_silentGrep == false)
 						{
-							XMessageBox.Show(this, txt, "Fehler beim Öffnen", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+							XMessageBox.Show(this, txt, DialogConstans.FehlerBeimOeffnen, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						}
 					}
 					catch (Exception ex)
 					{
-						var txt = string.Format("Konnte Datei '{0}' nicht lesen weil: {1}", fileName, ex.Message);
+						var txt = string.Format(DialogConstans.KonnteDateiNichtOeffnen, fileName, ex.Message);
 						Logger.Error(txt);
 						if (_silentGrep == false)
 						{
-							XMessageBox.Show(this, txt, "Fehler beim Öffnen", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+							XMessageBox.Show(this, txt, DialogConstans.FehlerBeimOeffnen, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						}
 					}
 				}
@@ -890,7 +890,7 @@ namespace com.mivenia.video.dialogs
 				else
 				{
 					// ReSharper disable LocalizableElement
-					var msg = string.Format("Die Videodatei '{0}' ist beschädigt.", _currentVideoFileName);
+					var msg = string.Format(DialogConstans.DieVideoDateiIstBeschaedigt, _currentVideoFileName);
 					// ReSharper restore LocalizableElement
 					Logger.Error(msg);
 					CloseVideo();
@@ -947,7 +947,7 @@ namespace com.mivenia.video.dialogs
 					catch (Exception)
 					{
 						// ReSharper disable LocalizableElement
-						var fehler = string.Format("Konnte {0} {1} nicht löschen.", "Errorfile", errorFile);
+						var fehler = string.Format(DialogConstans.KonnteDateiNichtLoeschen, "Errorfile", errorFile);
 						// ReSharper restore LocalizableElement
 						Logger.Error(fehler);
 						ShowProgramMessage(fehler, InfoEntry.Error);
@@ -1001,7 +1001,7 @@ namespace com.mivenia.video.dialogs
 						catch (Exception)
 						{
 							// ReSharper disable LocalizableElement
-							var fehler = string.Format("Konnte {0} {1} nicht löschen.", "Finish", finishFile);
+							var fehler = string.Format(DialogConstans.KonnteDateiNichtLoeschen, "Finish", finishFile);
 							// ReSharper restore LocalizableElement
 							Logger.Error(fehler);
 							ShowProgramMessage(fehler, InfoEntry.Error);
@@ -1517,7 +1517,7 @@ namespace com.mivenia.video.dialogs
 		/// </summary>
 		private void XMessageBoxLinkClicked(string address, XMessageBox.MessageBoxLinkClickedEventArgs eventArgs)
 		{
-			if (address == "Einstellungen")
+			if (address == DialogConstans.EinstellungenLink)
 			{
 				var result = new DlgProperties().ShowDialog();
 				eventArgs.AbortMessage = result == DialogResult.OK;
@@ -1549,7 +1549,7 @@ namespace com.mivenia.video.dialogs
 						// folder shown reflects changed settings.
 						do
 						{
-						    var pathSzenenbilder =  RegistryAccessor.HKCUReadString("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "VerzeichnisSzenenbilder", Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+						    var pathSzenenbilder =  RegistryAccessor.HKCUReadString(DialogConstans.PicdbRegistryKey, DialogConstans.RegKeyMiveniaVerzeichnisSzenenBilder, Environment.GetFolderPath(Environment.SpecialFolder.Personal));
 							dlgResult = XMessageBox.Show(this,
 								"Der Videofilm wird nun an der aktuellen Position in 2 Teile zerlegt." +
 								Environment.NewLine + Environment.NewLine +
@@ -1651,10 +1651,10 @@ namespace com.mivenia.video.dialogs
 				// Same settings-link loop: all four registry values are re-read on each pass.
 				do
 				{
-					pathSzenenbilder = RegistryAccessor.HKCUReadString("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "VerzeichnisSzenenbilder", Environment.GetFolderPath(Environment.SpecialFolder.Personal));
-					isExplode = RegistryAccessor.HKCUReadBool("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "ShouldExplode", true);
-					countExploded = RegistryAccessor.HKCUReadInt("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "AnzahlSzenenbilder", 10);
-					threshold = RegistryAccessor.HKCUReadInt("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "SchwellwertSzenenwechselbilder", 50);
+					pathSzenenbilder = RegistryAccessor.HKCUReadString(DialogConstans.PicdbRegistryKey, DialogConstans.RegKeyMiveniaVerzeichnisSzenenBilder, Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+					isExplode = RegistryAccessor.HKCUReadBool(DialogConstans.PicdbRegistryKey, DialogConstans.RegKeyMiveniaShouldExplode, true);
+					countExploded = RegistryAccessor.HKCUReadInt(DialogConstans.PicdbRegistryKey, DialogConstans.RegKeyMiveniaAnzahlSzenenBilder, 10);
+					threshold = RegistryAccessor.HKCUReadInt(DialogConstans.PicdbRegistryKey, DialogConstans.RegKeyMiveniaSchwellwertSzenenWechelBilder, 50);
 					// ReSharper disable MaximumChainedReferences
 					msg = "Zum Videofilm werden nun Szenenbilder erstellt." + Environment.NewLine + Environment.NewLine +
 						"Diese Bilder werden im Ordner " + XMessageBox.FileLink(pathSzenenbilder) + " abgelegt."
@@ -2005,14 +2005,14 @@ namespace com.mivenia.video.dialogs
 					// The player is looked up under the lower-case extension first, then the
 					// upper-case one. Example: ".MP4" tries "Sonderformat_mp4", then
 					// "Sonderformat_MP4".
-					var path = RegistryAccessor.HKCUReadString("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "Sonderformat_" + ext);
+					var path = RegistryAccessor.HKCUReadString(DialogConstans.PicdbRegistryKey, "Sonderformat_" + ext);
 					if (string.IsNullOrEmpty(path) == false && File.Exists(path))
 					{
 						Process.Start(path, "\"" + _currentVideoFileName + "\"");
 						return;
 					}
 					ext = ext.ToUpper();
-					path = RegistryAccessor.HKCUReadString("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "Sonderformat_" + ext);
+					path = RegistryAccessor.HKCUReadString(DialogConstans.PicdbRegistryKey, "Sonderformat_" + ext);
 					if (string.IsNullOrEmpty(path) == false && File.Exists(path))
 					{
 						Process.Start(path, "\"" + _currentVideoFileName + "\"");
@@ -2037,7 +2037,7 @@ namespace com.mivenia.video.dialogs
 				// Same settings-link loop. The factor defaults to 4.
 				do
 				{
-					faktor = RegistryAccessor.HKCUReadInt("Software\\VB and VBA Program Settings\\PictureDB\\picdb", "SchnellvorlaufFaktor", 4);
+					faktor = RegistryAccessor.HKCUReadInt(DialogConstans.PicdbRegistryKey, DialogConstans.RegKeyMiveniaSchnellvorlaufFaktor, 4);
 					dlgResult = XMessageBox.Show(this,
 												 "Der Videofilm wird jetzt schnell abgespielt." + Environment.NewLine +
 												 Environment.NewLine + "Zum Abspielen wird der Faktor " + faktor +
