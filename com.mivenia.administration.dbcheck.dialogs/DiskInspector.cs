@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using com.mivenia.framework.common.logging;
@@ -70,7 +71,6 @@ namespace com.mivenia.administration.dbcheck.dialogs
             // Results are truncated toward zero, so a drive with 999,999 free bytes reports 0 MB
             // and 0 GB.
             long free;
-            long ret;
             using (LogManager.GetTracer(Logger))
             {
                 if (String.IsNullOrEmpty(driveName))
@@ -107,9 +107,8 @@ namespace com.mivenia.administration.dbcheck.dialogs
                 }
                 // Also reached when no ready drive matches, so -1 means "not found" as well as
                 // "failed".
-                ret = -1;
+                return -1;
             }
-            return ret;
         }
 
         /// <summary>
@@ -148,7 +147,7 @@ namespace com.mivenia.administration.dbcheck.dialogs
             {
                 // Keyed by drive root, so several paths on the same drive add that drive's free
                 // space only once.
-                var dictMounts = new System.Collections.Generic.Dictionary<string, bool>();
+                var dictMounts = new Dictionary<string, bool>();
                 int summeFreeSpace = 0;
                 foreach (string pathCurr in lstPathes)
                 {
