@@ -119,14 +119,12 @@ namespace com.mivenia.gfx.dialogs
         AddIptc(ref iptc, 2, IptcBylineTitle, 0, strTitel); // titel
         AddIptc(ref iptc, 2, IptcCredits, 0, strRechte); // rechte
         AddIptc(ref iptc, 2, IptcSource, 0, strQuelle); //quelle
-        // Datasets 5 and 10 are given as bare numbers; the read path in DoGetIptcData matches the
-        // same numbers to objektName and dringlichkeit.
-        AddIptc(ref iptc, 2, 5, 0, strObjektname);
+        AddIptc(ref iptc, 2, IptcObjectName, 0, strObjektname);
         AddIptc(ref iptc, 2, IptcState, 0, strStaat); //bundesland
         AddIptc(ref iptc, 2, IptcCountry, 0, strLand); //land
         AddIptc(ref iptc, 2, IptcOriginalTransmissionReference, 0, strAuftraggeberCode); //auftraggebercode
         AddIptc(ref iptc, 2, IptcCopyrightNotice, 0, strCopyrightVermerk); // copyright
-        AddIptc(ref iptc, 2, 10, 0, strDringlichkeit); //dringlichkeit
+        AddIptc(ref iptc, 2, IptcPriority, 0, strDringlichkeit); //dringlichkeit
         AddIptc(ref iptc, 2, IptcCaption, 0, strObjektbeschreibung); //objektbeschreibung
         DateTime? erstellt = StringTools.UmwandelnZuDatum(strErstellungsdatum);
         AddIptc(ref iptc, 2, IptcDateCreated, 0, erstellt.HasValue ? erstellt.Value.ToString("yyyyMMdd") : ""); // CCYYMMDD
@@ -631,11 +629,11 @@ namespace com.mivenia.gfx.dialogs
                     ueberschrift = CleanString(tag.Data, 254);
                     break;
 
-                  case 5:
+                  case IptcObjectName:
                     objektName = CleanString(tag.Data, 63);
                     break;
 
-                  case 10:
+                  case IptcPriority:
                     dringlichkeit = tag.Data;
                     break;
 

@@ -235,9 +235,9 @@ namespace com.mivenia.gfx.dialogs
             while (true)
             {
                 // Each call serves requests until an error ends it. The mailslot is then created
-                // anew after a pause of IptcCountryCode milliseconds.
+                // anew after a pause of 100 milliseconds.
                 ServerTransaction();
-                Thread.Sleep(IptcCountryCode);
+                Thread.Sleep(100);
             }
         }
 

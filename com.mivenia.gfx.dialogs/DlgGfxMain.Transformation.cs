@@ -24,14 +24,14 @@ namespace com.mivenia.gfx.dialogs
         private const int ExifTagMakerNote = 37500;
 
         /// <summary>
-        /// Reads IPTC record 1 dataset IptcCity as a coded character set escape sequence and sets
+        /// Reads IPTC record 1 dataset IptcCodedCharacterSet as an escape sequence and sets
         /// the static conversion fields; any unknown sequence, missing tag or exception leaves
         /// _convertCodeNecessary false.
         /// </summary>
         private static void DetermineIptcCodePage(IptcCollection iptcTags) {
             using (LogManager.GetTracer(Logger)) {
                 try {
-                    var tag = iptcTags.LookupTag(1, IptcCity, 0);
+                    var tag = iptcTags.LookupTag(1, IptcCodedCharacterSet, 0);
                     if (tag != null) {
                         // Set before the switch; only the default branch resets it, so every
                         // matched sequence also sets _codepageSource.
@@ -193,9 +193,9 @@ namespace com.mivenia.gfx.dialogs
                 switch (t) {
                     case ImageType.Jpeg:
                         Logger.Debug("verwende JpegEncoder(100)");
-                        // The JPEG case passes IptcCountryCode to the constructor; the default
-                        // case uses the parameterless one.
-                        ienc = new JpegEncoder(IptcCountryCode);
+                        // The JPEG case asks for quality 100; the default case uses the
+                        // parameterless constructor.
+                        ienc = new JpegEncoder(100);
                         break;
                     case ImageType.Png:
                         Logger.Debug("verwende PngEncoder");

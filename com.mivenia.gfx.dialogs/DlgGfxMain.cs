@@ -77,6 +77,7 @@ namespace com.mivenia.gfx.dialogs
 		private const string FileNameSuppressedMessages = "miveniaGFXSuppressedMessages";
 
 		private const int MaxMsgSize = 5000;
+		private const int MaxShownPathLength = 25;
 		private const int Sleep = 1;
 		private const double Epsilon = 0.001;
 		private const string Slot = "\\\\.\\mailslot\\";
@@ -118,6 +119,10 @@ namespace com.mivenia.gfx.dialogs
 		private const int IptcCaption = 120;
 		private const int IptcLocalCaption = 121;
 		private const int IptcCaptionWriter = 122;
+		/// <summary>
+		/// Dataset of the IPTC IIM envelope record that names the character set.
+		/// </summary>
+		private const int IptcCodedCharacterSet = 90;
 
 		private static bool _convertCodeNecessary;
 		private static Encoding _codepageSource;
@@ -207,7 +212,7 @@ namespace com.mivenia.gfx.dialogs
 				// \\.\mailslot\BACK\<pipeName>. For example, "abc" gives \\.\mailslot\abc and
 				// \\.\mailslot\BACK\abc.
 				this._pipeName = Slot + pipeName;
-				this._pipeNameBack = "\\\\.\\mailslot\\BACK\\" + pipeName;
+				this._pipeNameBack = Slot + "BACK\\" + pipeName;
 				this._imageViewer.Asynchronous = false;
 
 				string gfxKernelVersion = "Gfx Kernel Version " + Assembly.GetExecutingAssembly().GetName().Version;
@@ -793,12 +798,11 @@ namespace com.mivenia.gfx.dialogs
 			var shortpath = Path.GetFileName(text);
 
 			var tooltip = text;
-			// IptcKeyword is 25, so it also acts as the path-length limit here; changing that
-			// constant changes this too. A longer path is shown as the first three characters of
-			// its directory plus the file name. For example, C:\Bilder\Urlaub\Sommer\img_0001.jpg
+			// A longer path is shown as the first three characters of its directory plus the
+			// file name. For example, C:\Bilder\Urlaub\Sommer\img_0001.jpg
 			// (36 characters) becomes C:\...\img_0001.jpg. The full path always goes into the
 			// tooltip.
-			if (text.Length > IptcKeyword)
+			if (text.Length > MaxShownPathLength)
 			{
 				tooltip = directory.Substring(0, 3) + "...\\" + shortpath;
 			}
