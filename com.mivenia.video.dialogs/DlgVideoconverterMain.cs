@@ -2130,25 +2130,26 @@ namespace com.mivenia.video.dialogs
 
 
 		/// <summary>
-		/// MoveMode 2 marks the start, 3 the end, and 4 both. The trim menu items set these modes,
-		/// and 1 is plain navigation. In mode 4 a trim value of 0 means "not yet set", so a point
+		/// MoveModeMin marks the start, MoveModeMax the end, and MoveModeAutomatic both. The trim
+		/// menu items set these modes, and MoveModeValue is plain navigation. In MoveModeAutomatic
+		/// a trim value of 0 means "not yet set", so a point
 		/// at exactly 0 µs counts as missing.
 		/// </summary>
 		private void TrackBarSelectionChanged(bool minimumWasChanged)
 		{
 			switch (_trackBar.MoveMode)
 			{
-				case 2:
+				case SelectionRangeSlider.MoveModeMin:
 					_trackBar.Value = _trackBar.SelectedMinimum;
 					schneidenToolStripMenuItem.Enabled = true;
 					ShowProgramMessage("Bitte auf Schneiden klicken", InfoEntry.Info);
 					break;
-				case 3:
+				case SelectionRangeSlider.MoveModeMax:
 					_trackBar.Value = _trackBar.SelectedMaximum;
 					schneidenToolStripMenuItem.Enabled = true;
 					ShowProgramMessage("Bitte auf Schneiden klicken", InfoEntry.Info);
 					break;
-				case 4:
+				case SelectionRangeSlider.MoveModeAutomatic:
 					if (minimumWasChanged)
 					{
 						_trackBar.Value = _trackBar.SelectedMinimum;
@@ -2183,7 +2184,7 @@ namespace com.mivenia.video.dialogs
 			using (LogManager.GetTracer(Logger))
 			{
 				ResetCutOperations();
-				_trackBar.MoveMode = 2;
+				_trackBar.MoveMode = SelectionRangeSlider.MoveModeMin;
 				abbrechenToolStripMenuItem.Enabled = true;
 				schneidenToolStripMenuItem.Enabled = false;
 			}
@@ -2194,7 +2195,7 @@ namespace com.mivenia.video.dialogs
 			using (LogManager.GetTracer(Logger))
 			{
 				ResetCutOperations();
-				_trackBar.MoveMode = 3;
+				_trackBar.MoveMode = SelectionRangeSlider.MoveModeMax;
 				abbrechenToolStripMenuItem.Enabled = true;
 				schneidenToolStripMenuItem.Enabled = false;
 			}
@@ -2205,7 +2206,7 @@ namespace com.mivenia.video.dialogs
 			using (LogManager.GetTracer(Logger))
 			{
 				ResetCutOperations();
-				_trackBar.MoveMode = 4;
+				_trackBar.MoveMode = SelectionRangeSlider.MoveModeAutomatic;
 				abbrechenToolStripMenuItem.Enabled = true;
 				schneidenToolStripMenuItem.Enabled = false;
 			}
@@ -2217,10 +2218,10 @@ namespace com.mivenia.video.dialogs
 			{
 				switch (_trackBar.MoveMode)
 				{
-					case 1:
+					case SelectionRangeSlider.MoveModeValue:
 						Logger.Error("Falscher Zustand Trackbar beim Schneiden");
 						break;
-					case 2:
+					case SelectionRangeSlider.MoveModeMin:
 						if (_currentPositionInMicroseconds > _videoConverter.FirstFrame)
 						{
 							var result = XMessageBox.Show(this,
@@ -2238,7 +2239,7 @@ namespace com.mivenia.video.dialogs
 							Logger.Error("Position zum Schneiden ist zu klein");
 						}
 						break;
-					case 3:
+					case SelectionRangeSlider.MoveModeMax:
 						if (_currentPositionInMicroseconds < _videoConverter.DurationInMicroSeconds)
 						{
 							var result = XMessageBox.Show(this,
@@ -2254,7 +2255,7 @@ namespace com.mivenia.video.dialogs
 							Logger.Error("Position zum Schneiden ist zu groß");
 						}
 						break;
-					case 4:
+					case SelectionRangeSlider.MoveModeAutomatic:
 						if (_endTrimPositionInMicroseconds < _videoConverter.DurationInMicroSeconds &&
 							_startTrimPositionInMicroseconds > _videoConverter.FirstFrame)
 						{
@@ -2290,7 +2291,7 @@ namespace com.mivenia.video.dialogs
 		{
 			using (LogManager.GetTracer(Logger))
 			{
-				_trackBar.MoveMode = 1;
+				_trackBar.MoveMode = SelectionRangeSlider.MoveModeValue;
 				_trackBar.ResetSelection();
 				abbrechenToolStripMenuItem.Enabled = false;
 				schneidenToolStripMenuItem.Enabled = false;

@@ -8,10 +8,10 @@ namespace com.mivenia.video.dialogs
     [Description("Slider control with selection range")]
     public class SelectionRangeSlider : UserControl
     {
-        private const int MoveModeValue = 1;
-        private const int MoveModeMin = 2;
-        private const int MoveModeMax = 3;
-        private const int MoveModeAutomatic = 4;
+        public const int MoveModeValue = 1;
+        public const int MoveModeMin = 2;
+        public const int MoveModeMax = 3;
+        public const int MoveModeAutomatic = 4;
 
         public int MoveMode
         {
