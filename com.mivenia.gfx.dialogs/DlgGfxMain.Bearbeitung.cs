@@ -848,12 +848,12 @@ namespace com.mivenia.gfx.dialogs
                         if (int.TryParse(parts[0], out n) && int.TryParse(parts[1], out d)) {
                             if (n > 0 && d > 0) {
                                 int gcd = GgT(n, d);
-                                int zaehler_norm = d / gcd;
-                                int nenner_norm = n / gcd;
-                                retVal = nenner_norm.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/" + zaehler_norm.ToString(CultureInfo.InvariantCulture);    
+                                int nenner_norm = d / gcd;
+                                int zaehler_norm = n / gcd;
+                                retVal = zaehler_norm.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/" + nenner_norm.ToString(CultureInfo.InvariantCulture);    
                                 if (retVal.Length > 10) {
                                     try {
-                                        double result = Math.Round((double)nenner_norm / (double)zaehler_norm, 2);
+                                        double result = Math.Round((double)zaehler_norm / nenner_norm, 2);
                                         retVal = result.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                         if (retVal.Contains(",")) {
                                             retVal = retVal.Replace(',', '.');

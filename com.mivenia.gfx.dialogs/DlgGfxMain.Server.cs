@@ -463,7 +463,7 @@ namespace com.mivenia.gfx.dialogs
                 else
                 {
                     // entferne alles vor und inkl. erstem ':'
-                    string s = tmp = exif.ToString();
+                    string s = exif.ToString();
                     // Skips the ':' and the character after it. Without a ':' IndexOf gives -1 and
                     // only the first character is dropped.
                     tmp = s.Substring(s.IndexOf(":", 0, StringComparison.Ordinal) + 2);
@@ -983,7 +983,7 @@ namespace com.mivenia.gfx.dialogs
                 // current 4000 x 3000 (scale 1.333) into 800 x 800: Test 1 gives 800 x 600. Into
                 // 800 x 400, Test 1 fails because the height 600 is over 400, and Test 2 gives 533
                 // x 400. The casts truncate, so 533.33 becomes 533.
-                double scaleXY = (double)curX / (double)curY;
+                double scaleXY = (double)curX / curY;
 
                 if (newX == 0)
                 {
