@@ -712,7 +712,7 @@ namespace com.mivenia.video.dialogs
 				_trackBar.Enabled = false;
 				if (_trackBar.Maximum > 0)
 				{
-					oldPercent = (double) _trackBar.Value/(double) _trackBar.Maximum;
+					oldPercent = (double) _trackBar.Value/_trackBar.Maximum;
 				}
 				if (_videoConverter.CountFrames > 0)
 				{
@@ -1123,7 +1123,7 @@ namespace com.mivenia.video.dialogs
 						{
 							if ((_trackBar.Maximum > 0) && (_videoConverter.DurationInMicroSeconds > 0))
 							{
-								_currentPositionInMicroseconds =(long) Math.Round((double) _trackBar.Value/(double) _trackBar.Maximum*_videoConverter.DurationInMicroSeconds);
+								_currentPositionInMicroseconds =(long) Math.Round((double) _trackBar.Value/_trackBar.Maximum*_videoConverter.DurationInMicroSeconds);
 							}
 							else
 							{
@@ -1161,7 +1161,7 @@ namespace com.mivenia.video.dialogs
 								{
 									// Example: Value 120 of Maximum 300 with a duration of
 									// 10,000,000 µs gives 4,000,000 µs.
-									newPos = (long) Math.Round((double) _trackBar.Value/(double) _trackBar.Maximum*_videoConverter.DurationInMicroSeconds);
+									newPos = (long) Math.Round((double) _trackBar.Value/_trackBar.Maximum*_videoConverter.DurationInMicroSeconds);
 								}
 								if (_videoConverter.DecodeFrame(newPos) == false)
 								{

@@ -192,10 +192,8 @@ namespace com.mivenia.video.dialogs
             // Minimum 0, Maximum 100, Width 200, e.X 150 gives 0 + 150*100/200 = 75. Width 0
             // throws DivideByZeroException.
             var val = Minimum + e.X * (Maximum - Minimum) / Width;
-            var dv = Math.Abs(val - Value);
             var dmin = Math.Abs(val - SelectedMinimum);
             var dmax = Math.Abs(val - SelectedMaximum);
-            var dmi = Math.Min(dv, Math.Min(dmin, dmax));
             switch (_moveMode)
             {
                 case MoveModeValue:
