@@ -996,20 +996,19 @@ namespace com.mivenia.gfx.dialogs
                 }
 
                 // Test 1
-                double nx = newX / scaleXY;
-                double ny = nx * scaleXY;
+                double height = newX / scaleXY;
+                double width = height * scaleXY;
 
-                // nx holds the height and ny the width, as the Size arguments show.
-                if (nx <= newY && ny <= newX)
+                if (height <= newY && width <= newX)
                 {
-                    return new Size((int)ny, (int)nx);
+                    return new Size((int)width, (int)height);
                 }
 
                 // Test 2
-                ny = newY * scaleXY;
-                nx = ny / scaleXY;
+                width = newY * scaleXY;
+                height = width / scaleXY;
 
-                return new Size((int)ny, (int)nx);
+                return new Size((int)width, (int)height);
             }
         }
 
