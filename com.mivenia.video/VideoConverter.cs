@@ -791,7 +791,7 @@ namespace com.mivenia.video
 
         // Laedt die das Vorschaufenster des Films
         // frameTime in Sekunden: Zeitstempel ab wo geladen wird
-        public bool GetVideoThumbmailAt(float frameTime)
+        public bool GetVideoThumbnailAt(float frameTime)
         {
             using (LogManager.GetTracer(Logger))
             {
@@ -844,7 +844,7 @@ namespace com.mivenia.video
                 if (CurrentPts > DurationInMicroSeconds / VideoTimeBase)
                     // over the end
                     return false;
-                return GetVideoThumbmailAt(CurrentPts);
+                return GetVideoThumbnailAt(CurrentPts);
             }
         }
 
@@ -854,7 +854,7 @@ namespace com.mivenia.video
             {
                 Assert.AssertNotNullOrEmpty(_currentVideoFileName, "Keine Datei geoeffnet");
                 // mindeste Position = 0
-                if (GetVideoThumbmailAt(0f))
+                if (GetVideoThumbnailAt(0f))
                     return true;
                 Logger.Warn("Fehler bei DecodeFirst");
                 return false;
@@ -867,7 +867,7 @@ namespace com.mivenia.video
             {
                 Assert.AssertNotNullOrEmpty(_currentVideoFileName, "Keine Datei geoeffnet");
                 var cpos = (float)(DurationInMicroSeconds / VideoTimeBase);
-                if (GetVideoThumbmailAt(cpos))
+                if (GetVideoThumbnailAt(cpos))
                     return true;
                 Logger.Warn("Fehler bei DecodeLast");
                 return false;
@@ -903,7 +903,7 @@ namespace com.mivenia.video
                 if (CurrentPts > DurationInMicroSeconds / VideoTimeBase - (1 / FrameRate))
                     // over the end
                     return false;
-                return GetVideoThumbmailAt(CurrentPts);
+                return GetVideoThumbnailAt(CurrentPts);
             }
         }
 
@@ -926,7 +926,7 @@ namespace com.mivenia.video
                 if (desirePts == CurrentPositionInMicroSeconds)
                     // position already decoded -> skip                    
                     return false;
-                return GetVideoThumbmailAt(desirePts / (float)VideoTimeBase);
+                return GetVideoThumbnailAt(desirePts / (float)VideoTimeBase);
             }
         }
 
@@ -1404,7 +1404,7 @@ namespace com.mivenia.video
 
                         var percentageValue = Math.Round(1.0 * (NumParts - i) / NumParts, 6) * 100;
 
-                        GetVideoThumbmailAt((float)(frameTimeInMicroSeconds / VideoTimeBase));
+                        GetVideoThumbnailAt((float)(frameTimeInMicroSeconds / VideoTimeBase));
 
                         // Cancellation is checked between stills, because Explode has no ffmpeg
                         // process to abort. Returning early leaves the files already saved for
